@@ -1,0 +1,21 @@
+using UnityEngine;
+
+namespace GalteRia.Common.Scripts
+{
+    /// <summary>
+    /// Re-sends every aggregator broadcast as SendMessage on this GameObject; objects without a
+    /// matching method ignore it.
+    /// </summary>
+    public class EventAggregatorClient : MonoBehaviour
+    {
+        // Use this for initialization
+        void Start()
+        {
+            EventAggregator.GenericCall += OnGenericCall;
+        }
+        private void OnGenericCall(string methodName, object arg)
+        {
+            SendMessage(methodName, arg, SendMessageOptions.DontRequireReceiver);
+        }
+    }
+}

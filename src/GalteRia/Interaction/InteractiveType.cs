@@ -1,0 +1,34 @@
+namespace GalteRia.Interaction
+{
+	public enum MoveType
+	{
+		Relative,
+		Absolute
+	}
+
+	[System.Serializable]
+	public enum SwitchAppearance
+	{
+		PUSH,
+		TILT
+	}
+
+	/// <summary>
+	/// Its three kinds match the three value provider interfaces.
+	/// </summary>
+	[System.Serializable]
+	public enum ValueType
+	{
+		ABSOLUTE,
+		NORMALIZED,
+		SPLITTED_NORMALIZED
+	}
+
+	[System.Serializable]
+	public enum SwitchType
+	{
+		TRIGGER,
+		TOGGLE,
+		TRIGGER_AND_HOLD
+	}
+}

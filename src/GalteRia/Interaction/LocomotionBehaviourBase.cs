@@ -1,0 +1,31 @@
+using UnityEngine;
+using debug = GalteRia.Common.Scripts.DeBug;
+namespace GalteRia.Interaction
+{
+    /// <summary>
+    /// Subclasses receive their dependencies through Initialize, which creates the logger before
+    /// calling Init.
+    /// </summary>
+    public abstract class LocomotionBehaviourBase : MonoBehaviour
+    {
+
+        protected GalteRia.Common.Scripts.DeBug debug;
+        public bool ShowDebug;
+
+        protected LocomotionController locomotionController;
+        protected IInteractionDevice interactionDevice;
+
+
+        public void Initialize(LocomotionController locomotionController, IInteractionDevice interactionDevice)
+        {
+            this.debug = new GalteRia.Common.Scripts.DeBug(ShowDebug);
+
+            this.locomotionController = locomotionController;
+            this.interactionDevice = interactionDevice;
+            // Init runs last so overrides can use the controller, the device and the logger.
+            Init();
+        }
+
+        protected virtual void Init() { }
+    }
+}

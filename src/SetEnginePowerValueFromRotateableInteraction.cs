@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Declares no members, so as a component it adds no behaviour.
+/// </summary>
+public class SetEnginePowerValueFromRotateableInteraction : MonoBehaviour {
+  #region Methods
+
+  #endregion
+
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// Declares no members, so as a component it adds no behaviour.
+/// </summary>
+public class SetRudderValueFromRotableInteraction : MonoBehaviour
+{
+  #region Methods
+
+  #endregion
+
+}
