@@ -114,6 +114,7 @@ namespace GalteRia.Interaction
             {
                 debug.Log("No InteractionDevice found! Create InteractionDeviceMouse");
                 interactionDevice = gameObject.AddComponent<InteractionDeviceMouse>();
+                interactionDevice.Initialize(rightHandRepresenter, locomotionController);
             }
 
             debug.Log("Connected InteractionDevice: " + interactionDevice.Name);

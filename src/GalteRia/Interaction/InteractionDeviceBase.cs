@@ -43,8 +43,8 @@ namespace GalteRia.Interaction
 				_isMainButtonPressed = value;
 				if (hasChanged && _isMainButtonPressed)
 				{
-					// debug is created in Start. Writing a button property before Start has run
-					// would dereference null.
+					// debug is created in Awake, so a button property can be written as soon as the
+					// device exists.
 					debug.Log("RaiseMainButtonPressed");
 					RaiseMainButtonPressed();
 				}
@@ -213,12 +213,20 @@ namespace GalteRia.Interaction
 		public InteractionControllerState ControllerState { get; set; }
 		
 		/// <summary>
-		/// A subclass that overrides Start must call base. Without it, debug and transformRigidBody
-		/// stay unset and InternalStart never runs.
+		/// Creating debug in Awake lets Initialize, which InteractionController calls from its own
+		/// Start, log through it whichever Start runs first.
+		/// </summary>
+		private void Awake()
+		{
+			debug = new DeBug( ShowDebug );
+		}
+
+		/// <summary>
+		/// A subclass that overrides Start must call base. Without it, transformRigidBody stays
+		/// unset and InternalStart never runs.
 		/// </summary>
 		protected virtual void Start()
 		{
-			debug = new DeBug( ShowDebug );
 			transformRigidBody = transform.GetComponent<Rigidbody>();
 			InternalStart();
 		}

@@ -2,14 +2,14 @@ namespace GalteRia.Interaction
 {
 	public enum MoveType
 	{
-		Relative,
+		Incremental,
 		Absolute
 	}
 
 	[System.Serializable]
 	public enum SwitchAppearance
 	{
-		PUSH,
+		TRANSLATE,
 		TILT
 	}
 

@@ -1,6 +1,5 @@
 using GalteRia.Common.Scripts;
 using UnityEngine;
-using UnityEngine.Assertions;
 
 namespace GalteRia.Interaction
 {

@@ -1,5 +1,3 @@
-using GalteRia.Interaction.Common;
-
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

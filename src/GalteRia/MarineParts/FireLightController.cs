@@ -77,6 +77,15 @@ namespace GalteRia.MarineParts
 			}
 		}
 
+		/// <summary>
+		/// Receiver of the "ChangeFireLightStatus" message that Sun broadcasts and
+		/// EventAggregatorClient re-sends by SendMessage.
+		/// </summary>
+		public void ChangeFireLightStatus(bool isNight)
+		{
+			IsNight = isNight;
+		}
+
 		void Update()
 		{
 			// Applies changes made to the inspector field through the property, so they are

@@ -240,14 +240,19 @@ namespace GalteRia.Transport
         #endregion Methods
         #region Unity Methods
 
-        private void Start()
+        /// <summary>
+        /// debug and parentConstraint must exist before SetObjectToFollow runs, because it uses
+        /// both. Getting them in Awake lets a FollowMe2 that was just added or instantiated be used
+        /// in the same frame.
+        /// </summary>
+        private void Awake()
         {
             debug = new DeBug(ShowDebug);
-
-            // debug and parentConstraint must exist before SetObjectToFollow runs, because it uses
-            // both.
             parentConstraint = GetComponent<ParentConstraint>();
+        }
 
+        private void Start()
+        {
             // Seeded with the current position, so the first Update does not teleport.
             TeleportPos = transform.position;
             previousTeleportPos = TeleportPos;
