@@ -1,4 +1,5 @@
 using System;
+using GalteRia.Interaction;
 using UnityEngine;
 using Xunit;
 
@@ -18,6 +19,17 @@ namespace GalteRia.Tests
             var component = go.AddComponent<T>();
             foreach (var (field, value) in fields) Host.Set(component, field, value);
             return component;
+        }
+
+        /// <summary>Grabs a knob at its up side and turns the hand about its pivot, in steps, as a drag does.</summary>
+        protected static void Turn(IInteractive knob, float degrees, int steps = 3)
+        {
+            var pivot = knob.Transform.position;
+            var up = knob.Transform.up;
+            knob.StartInteraction(pivot + up, Quaternion.identity);
+            for (var i = 1; i <= steps; i++)
+                knob.Interact(pivot + Quaternion.AngleAxis(degrees * i / steps, knob.Transform.forward) * up, Quaternion.identity);
+            knob.StopInteraction();
         }
     }
 }

@@ -105,6 +105,10 @@ namespace UnityEngine
         internal static void EndLoad()
         {
             loading = false;
+            // The scene's serializer never leaves a serialized string, list or [Serializable] object null.
+            foreach (var c in objects.SelectMany(o => o.components).Where(c => !c.awoken && c.GetType().Assembly != typeof(Object).Assembly))
+                foreach (var f in Fields(c.GetType(), false).Where(f => f.GetValue(c) == null && !typeof(Object).IsAssignableFrom(f.FieldType)))
+                    f.SetValue(c, f.FieldType == typeof(string) ? "" : f.FieldType.IsArray ? Array.CreateInstance(f.FieldType.GetElementType(), 0) : Activator.CreateInstance(f.FieldType, true));
             foreach (var go in objects.ToArray()) Wake(go);
         }
 
