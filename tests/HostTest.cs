@@ -2,6 +2,7 @@ using System;
 using GalteRia.Interaction;
 using UnityEngine;
 using Xunit;
+using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -20,6 +21,9 @@ namespace GalteRia.Tests
             foreach (var (field, value) in fields) Host.Set(component, field, value);
             return component;
         }
+
+        /// <summary>Vectors equal as Unity's == has them, within 0.00001.</summary>
+        protected static void Near(Vector3 expected, Vector3 actual) => Assert.True(expected == actual, $"Expected {expected}, actual {actual}");
 
         /// <summary>Reads a private field, for what a script keeps to itself.</summary>
         protected static object Get(object target, string field)

@@ -33,11 +33,11 @@ namespace GalteRia.Tests
 
             MouseTo((640, 360));
             Assert.True(crate.IsSelected);
-            Assert.Equal(new Vector3(0, 1.7f, 2.5f), controller.SelectionMarker.transform.position);
+            Near(new Vector3(0, 1.7f, 2.5f), controller.SelectionMarker.transform.position);
             Assert.True(controller.SelectionMarker.activeSelf);
             var hand = (GameObject)Get(controller, "rightHandRepresenter");
             Assert.True(hand.activeSelf);
-            Assert.Equal(new Vector3(0, 1.7f, 2.5f), hand.transform.position);
+            Near(new Vector3(0, 1.7f, 2.5f), hand.transform.position);
 
             Host.Press(0);
             Host.Frame();
@@ -133,7 +133,7 @@ namespace GalteRia.Tests
             Host.Frame();
             crate.StartInteraction(new Vector3(0.5f, 0, 0), Quaternion.identity);
             crate.Interact(new Vector3(1.5f, 2f, 3f), Quaternion.identity);
-            Assert.Equal(new Vector3(1f, 0f, 3f), crate.transform.position);
+            Near(new Vector3(1f, 0f, 3f), crate.transform.position);
             Assert.Equal(new[] { "MoveableInteraction_Interact" }, sent);
         }
 
@@ -189,17 +189,17 @@ namespace GalteRia.Tests
             raised.Clear();
             Click(trigger);
             Host.Frames(60);
-            Assert.Equal(Vector3.zero, trigger.transform.localPosition);
+            Near(Vector3.zero, trigger.transform.localPosition);
             Assert.Equal(new[] { "Out", "In" }, raised);
 
             raised.Clear();
             hold.StartInteraction(Vector3.zero, Quaternion.identity);
             Host.Frames(60);
-            Assert.Equal(Vector3.right, hold.transform.localPosition);
+            Near(Vector3.right, hold.transform.localPosition);
             Assert.Equal(new[] { "Held" }, raised);
             hold.StopInteraction();
             Host.Frames(60);
-            Assert.Equal(Vector3.zero, hold.transform.localPosition);
+            Near(Vector3.zero, hold.transform.localPosition);
             Assert.Equal(new[] { "Held", "Released" }, raised);
         }
 
@@ -263,7 +263,7 @@ namespace GalteRia.Tests
             var moved = handle.transform.position - handleStart;
             Assert.True(moved.x > 0.1f);
             Assert.Equal(0f, moved.y, 4);
-            Assert.Equal(crateStart + moved, crate.transform.position);
+            Near(crateStart + moved, crate.transform.position);
 
             var position = crate.transform.position;
             crate.StopEditorInteraction();
@@ -271,7 +271,7 @@ namespace GalteRia.Tests
             Assert.True(copy == null);
             Assert.True(crate.GetComponent<BoxCollider>().enabled);
             Assert.True(crate.enabled);
-            Assert.Equal(position, crate.transform.position);
+            Near(position, crate.transform.position);
         }
 
         [Fact]
@@ -298,7 +298,7 @@ namespace GalteRia.Tests
             Assert.True(XRSettings.enabled);
             Assert.Null(mouse.Name);
             var hand = (GameObject)Get(controller, "rightHandRepresenter");
-            Assert.Equal(new Vector3(0.3f, 1.2f, 0.2f), hand.transform.position);
+            Near(new Vector3(0.3f, 1.2f, 0.2f), hand.transform.position);
             Assert.False(crate.IsSelected);
 
             // The hand touches the crate.

@@ -216,8 +216,9 @@ namespace GalteRia.Transport
                 // keeps the current orientation on activation.
                 Quaternion localRotation = Quaternion.Inverse(objectToFollow.rotation) * Quaternion.Euler(localRotationEuler);
 
-                // AddSource appends, but the offsets are written to index 0, which is the new
-                // source only when the list was empty.
+                // A previous source is dropped first, so the new one is at index 0, where the
+                // offsets are written.
+                if (parentConstraint.sourceCount > 0) parentConstraint.RemoveSource(0);
                 parentConstraint.AddSource(new ConstraintSource() { sourceTransform = objectToFollow, weight = 1 });
                 parentConstraint.SetTranslationOffset(0, localMoveVector);
                 parentConstraint.SetRotationOffset(0, localRotation.eulerAngles);
