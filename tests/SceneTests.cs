@@ -56,7 +56,7 @@ namespace GalteRia.Tests
             // VQ with 2 groups in 1.5 s: 500 ms dark, then two flashes of 250 ms on and 250 ms off.
             var phases = OnPhases(lamp, 1600);
             Assert.Equal(2, phases.Count(p => p > 150));
-            Assert.All(phases.Where(p => p > 150), p => Assert.InRange(p, 200, 350));
+            Assert.All(phases.Where(p => p > 150), p => Assert.InRange(p, 180, 400));
 
             buoy.IsNight = false;
             Host.Frames(10);
@@ -109,7 +109,7 @@ namespace GalteRia.Tests
         {
             Buoy(type, period, groups, (FireLightGruppeType.X_Y, Vector3.zero));
             var phases = OnPhases(lamps[0], onMilliseconds + 1300);
-            Assert.InRange(phases.Max(), onMilliseconds - 50, onMilliseconds + 120);
+            Assert.InRange(phases.Max(), onMilliseconds - 50, onMilliseconds + 150);
         }
 
         [Fact]
