@@ -51,7 +51,8 @@ static class Program
 
         // The boat: its deck is the collider the player stands on.
         var hull = new GameObject("Boat");
-        boat = Add<Rigidbody>(hull, ("<mass>k__BackingField", 2000f));
+        boat = hull.AddComponent<Rigidbody>();
+        boat.mass = 2000f;
         hull.AddComponent<Transporter>();
         var deck = hull.AddComponent<BoxCollider>();
         deck.center = new Vector3(0, 0.25f, 0);

@@ -128,7 +128,8 @@ namespace GalteRia.Tests
             PropellerController propeller = null;
             Host.Load(() =>
             {
-                boat = Add<Rigidbody>(new GameObject("Boat"), ("<mass>k__BackingField", 1000f));
+                boat = new GameObject("Boat").AddComponent<Rigidbody>();
+                boat.mass = 1000f;
                 engine = boat.gameObject.AddComponent<DieselEngineController>();
                 var forcePoint = new GameObject("EngineForcePoint").transform;
                 forcePoint.SetParent(boat.transform);
@@ -222,7 +223,8 @@ namespace GalteRia.Tests
             Host.Load(() =>
             {
                 var go = new GameObject("SliderBoat");
-                var body = Add<Rigidbody>(go, ("<mass>k__BackingField", 1000f));
+                var body = go.AddComponent<Rigidbody>();
+                body.mass = 1000f;
                 Transform Child(string name, float z)
                 {
                     var t = new GameObject(name).transform;

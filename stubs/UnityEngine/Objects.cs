@@ -66,7 +66,7 @@ namespace UnityEngine
             if (activeSelf == value) return;
             activeSelf = value;
             if (value) Scene.Wake(this);
-            else Scene.StopCoroutines(this);
+            else Scene.StopInactiveCoroutines();
         }
 
         public static GameObject CreatePrimitive(PrimitiveType type)

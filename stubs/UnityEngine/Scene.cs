@@ -202,7 +202,8 @@ namespace UnityEngine
             foreach (var coroutine in coroutines.Where(c => c.owner == owner)) coroutine.done = true;
         }
 
-        internal static void StopCoroutines(GameObject go)
+        /// <summary>Stops the coroutines of behaviours whose object is no longer active.</summary>
+        internal static void StopInactiveCoroutines()
         {
             foreach (var coroutine in coroutines.Where(c => !c.owner.gameObject.activeInHierarchy)) coroutine.done = true;
         }
