@@ -42,6 +42,8 @@ namespace GalteRia.Tests
             Assert.Equal(0f, engine.GearSpeed);
 
             engine.StopEngine();
+            Host.Frame();
+            Assert.True(float.IsFinite(engine.ThrottleChangedGradient));
             Host.Frames(30);
             Assert.Equal(0f, engine.EngineSpeed);
         }
@@ -284,7 +286,7 @@ namespace GalteRia.Tests
                 Add<RevolutionCounterController>(new GameObject("Counter"), ("dieselEngine", engine), ("Needles", new[] { needle }));
                 rose = new GameObject("Rose").transform;
                 rose.SetParent(boat.transform);
-                compass = Add<CompassController>(rose.gameObject, ("LearpSpeed", 1f), ("North", Vector3.zero));
+                compass = Add<CompassController>(rose.gameObject, ("LearpSpeed", 1f));
                 boat.transform.rotation = Quaternion.Euler(0, 90, 0);
             });
             engine.StartEngine();
@@ -293,6 +295,9 @@ namespace GalteRia.Tests
             Assert.Equal(360f - 81f, needle.localEulerAngles.z, 1);
             Assert.Equal(0f, Quaternion.Angle(Quaternion.identity, rose.rotation), 1);
             Assert.Equal(90f, compass.Course, 1);
+            compass.North = Vector3.right;
+            Host.Frame();
+            Near(Vector3.right, rose.forward);
         }
 
         [Fact]
@@ -328,6 +333,12 @@ namespace GalteRia.Tests
             engine.Throttle = 1;
             Host.Frame();
             Assert.Equal(0f, smoke.main.startColor.color.r);
+
+            // Running down, with the default factor 0, the colour stays the base colour.
+            exhaust.GradientFactor = 0f;
+            engine.StopEngine();
+            Host.Frame();
+            Assert.Equal(0.5f, smoke.main.startColor.color.r, 3);
         }
     }
 }

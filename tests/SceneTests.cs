@@ -113,6 +113,16 @@ namespace GalteRia.Tests
         }
 
         [Fact]
+        public void J8_IsophaseXGroup_HandsOnToY()
+        {
+            Buoy(FireLightType.Iso, 1f, 1, (FireLightGruppeType.Y, Vector3.zero));
+            Host.Set(buoy, "Hat_Y_Gruppe", true);
+            Host.Set(buoy, "FeuerArt_Y", FireLightType.VQ);
+            // Iso takes X's 0.5 s (250 ms on, 250 ms off), then Y's VQ flashes 250 ms.
+            Assert.NotEmpty(OnPhases(lamps[0], 1000));
+        }
+
+        [Fact]
         public void J8_FixedLight_StaysOn()
         {
             Buoy(FireLightType.F, 0f, 1, (FireLightGruppeType.X_Y, Vector3.zero));

@@ -40,8 +40,7 @@ namespace GalteRia.MarineParts
         {
             // rotate the ship to the compas north
             Vector3 eulerAngles = new Vector3(0, 0, 0);
-            // North is read as Euler angles in degrees, not as a direction vector.
-            Quaternion toRotation = Quaternion.Euler(eulerAngles) * Quaternion.Euler(North);
+            Quaternion toRotation = Quaternion.Euler(eulerAngles) * Quaternion.LookRotation(North);
 
             // LearpSpeed is a per-frame fraction clamped to 0..1: 0 never turns and 1 snaps at
             // once. The turn rate depends on frame rate.

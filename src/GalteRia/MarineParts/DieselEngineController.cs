@@ -115,7 +115,7 @@ namespace GalteRia.MarineParts
                     // From 900 RPM: -0.14 * 2600 + 900 = 536. The next negative result falls into
                     // the branch that sets 0.
                     EngineSpeed = CalculateEngineSpeed(-0.7f, out float actualThrottle);
-                    currentThottle = -1;
+                    currentThottle = actualThrottle;
                 }
                 else
                 {

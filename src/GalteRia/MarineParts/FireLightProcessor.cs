@@ -75,8 +75,7 @@ namespace GalteRia.MarineParts
 		}
 
 		/// <summary>
-		/// Fixed and Isophase always return false, so with them a Y group never runs; Mo does
-		/// nothing.
+		/// Fixed always returns false, so with it a Y group never runs; Mo does nothing.
 		/// </summary>
 		private bool ProcessFireType(FireLightGruppeType gruppenType, FireLightType feuerArt, float wiederkehr, int gruppen, FireLightColor fireLightColor)
 		{
@@ -89,7 +88,7 @@ namespace GalteRia.MarineParts
 					Fixed();
 					break;
 				case FireLightType.Iso:
-					Isophase(wiederkehr);
+					doneFireLightType = Isophase(wiederkehr);
 					break;
 				case FireLightType.Fl:
 					doneFireLightType = Flash(wiederkehr, gruppen);
@@ -122,11 +121,11 @@ namespace GalteRia.MarineParts
 			ProcessFlash(1f, 1, 1000, 0);
 		}
 
-		private void Isophase(float wiederkehr)
+		private bool Isophase(float wiederkehr)
 		{
 			// 50% Intensität, 50% Pause
 			int onOffTime = (int)(wiederkehr * 1000) / 2;
-			ProcessFlash(wiederkehr, 1, onOffTime, onOffTime);
+			return ProcessFlash(wiederkehr, 1, onOffTime, onOffTime);
 		}
 
 		private bool Flash(float wiederkehr, int gruppen)
