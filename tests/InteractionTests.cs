@@ -19,11 +19,12 @@ namespace GalteRia.Tests
         {
             Camera camera = null;
             InteractionController controller = null;
-            MoveableInteractive crate = null;
+            MoveableInteractive crate = null, next = null;
             Host.Load(() =>
             {
                 (_, camera, controller) = Player(mouseDevice);
                 crate = Box<MoveableInteractive>("Crate", new Vector3(0, 1.7f, 3));
+                next = Box<MoveableInteractive>("Next", new Vector3(1.5f, 1.7f, 3));
             });
             var events = new List<string>();
             controller.SelectionStateChanged += (i, selected) => events.Add($"{i.Name} {selected}");
@@ -55,6 +56,12 @@ namespace GalteRia.Tests
             Assert.False(crate.IsSelected);
             Assert.False(controller.SelectionMarker.activeSelf);
             Assert.Equal("Crate False", events.Last());
+
+            // From the crate straight onto its neighbour: the neighbour is selected.
+            MouseTo(Pixel(camera, crate.transform.position + new Vector3(0, 0, -0.5f)));
+            MouseTo(Pixel(camera, next.transform.position + new Vector3(0, 0, -0.5f)));
+            Assert.True(next.IsSelected);
+            Assert.Equal(new[] { "Crate True", "Crate False", "Next True" }, events.TakeLast(3));
         }
 
         [Fact]
@@ -99,6 +106,21 @@ namespace GalteRia.Tests
             Assert.Equal(-1f, lever.SplitNormalizedValue, 3);
             Assert.Equal(0f, lever.NormalizedValue, 3);
             Assert.Equal(new[] { "Up", "Down" }, fired);
+        }
+
+        [Fact]
+        public void J15_Lever_RestingAtNegativeAngle_ReadsNegative()
+        {
+            RotateableInteractive2 lever = null;
+            Host.Load(() =>
+            {
+                lever = Add<RotateableInteractive2>(new GameObject("Lever"), ("LowerLimit", -60f), ("HigherLimit", 120f));
+                lever.transform.localRotation = Quaternion.Euler(0, 0, -20);
+            });
+            Host.Frame();
+            Assert.Equal(-20f, lever.Value, 3);
+            Assert.Equal(40f / 180f, lever.NormalizedValue, 3);
+            Assert.Equal(-20f / 60f, lever.SplitNormalizedValue, 3);
         }
 
         [Fact]
@@ -238,8 +260,18 @@ namespace GalteRia.Tests
             });
             Host.Frame();
             controller.ControllerState = InteractionControllerState.Editor;
+            // Opened and closed without a drag: the copy goes, the colliders come back.
             crate.StartEditorInteraction(crate.transform.position, Quaternion.identity);
             Host.Frame();
+            var first = (EditableInteractiveHandleController)Get(crate, "editor");
+            crate.StopEditorInteraction();
+            Host.Frame();
+            Assert.True(first == null);
+            Assert.True(crate.GetComponent<BoxCollider>().enabled);
+
+            crate.StartEditorInteraction(crate.transform.position, Quaternion.identity);
+            Host.Frame();
+            Assert.False(crate.Editor.gameObject.activeSelf);
             Assert.False(crate.GetComponent<BoxCollider>().enabled);
             Assert.False(crate.enabled);
             var copy = (EditableInteractiveHandleController)Get(crate, "editor");
@@ -292,6 +324,7 @@ namespace GalteRia.Tests
             controller.InteractionStarted += (i, p, r) => events.Add("started");
             controller.InteractionStopped += (i, p, r) => events.Add("stopped");
             Host.Track(XRNode.Head, new Vector3(0, 1.7f, 0), Quaternion.identity);
+            Host.Track(XRNode.LeftHand, new Vector3(-0.3f, 1.2f, 0.2f), Quaternion.identity);
             Host.Track(XRNode.RightHand, new Vector3(0.3f, 1.2f, 0.2f), Quaternion.identity);
             Host.XRButton("TriggerButton", false);
             Host.Frames(2);

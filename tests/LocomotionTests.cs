@@ -102,6 +102,15 @@ namespace GalteRia.Tests
             Host.Frame();
             Near(ray.RayGeneratorMarker.transform.position, player.transform.position);
             Assert.InRange(player.transform.position.z, 2f, 4f);
+
+            // A quick click with nothing landing moves nothing, not back to the old marker.
+            player.transform.position = Vector3.zero;
+            water.SetActive(false);
+            Host.Press(0);
+            Host.Frame();
+            Host.Release(0);
+            Host.Frame();
+            Near(Vector3.zero, player.transform.position);
         }
 
         [Fact]
@@ -185,7 +194,6 @@ namespace GalteRia.Tests
             boat.position = Vector3.zero;
             Host.Frame();
             Near(new Vector3(4, 0, 5), follower.transform.position);
-            Assert.Throws<System.ArgumentOutOfRangeException>(() => follower.ResetToInitial());
         }
 
         [Fact]

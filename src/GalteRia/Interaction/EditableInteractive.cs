@@ -38,9 +38,10 @@ namespace GalteRia.Interaction
 
             GameObject editorModel = Editor.gameObject;
             // The template is activated before it is copied so the instance starts active; the
-            // template stays active afterwards.
+            // template is deactivated again afterwards.
             editorModel.SetActive(true);
             GameObject editorInstance = Instantiate(editorModel);
+            editorModel.SetActive(false);
             editor = editorInstance.GetComponent<EditableInteractiveHandleController>();
             editor.UseObjectOriginAsCenter = UseObjectOriginAsCenter;
             editor.StartEditorInteraction(this, actorPosition, actorRotation);        

@@ -364,15 +364,16 @@ namespace GalteRia.Interaction
                 if (currentInteractive != null &&
                     currentInteractive.Name != newInteractive.Name)
                 {
-                    // A changed target is only deselected here; the new one is selected next frame
+                    // A changed target is deselected here; the new one is then selected below, as
                     // when current is null.
                     debug.Log("deactivate previous currentInteractive " + currentInteractive.Name);
 
                     currentInteractive.IsSelected = false;
                     SelectionMarker.SetActive(false);
                     RaiseSelectionStateChanged(currentInteractive, false);
+                    currentInteractive = null;
                 }
-                else if (currentInteractive != null &&
+                if (currentInteractive != null &&
                          currentInteractive.Name == newInteractive.Name)
                 {
                     debug.Log("****+***+++***+++++ keep current interactive " + currentInteractive.Name);

@@ -97,9 +97,7 @@ namespace GalteRia.Interaction
             }
             var nodeStates = new System.Collections.Generic.List<XRNodeState>();
             InputTracking.GetNodeStates(nodeStates);
-            // Takes the first hand node of either side, so the left hand can drive the representer
-            // when it comes first in the list.
-            var hand = nodeStates.FirstOrDefault(x => x.nodeType == XRNode.RightHand || x.nodeType == XRNode.LeftHand);
+            var hand = nodeStates.FirstOrDefault(x => x.nodeType == XRNode.RightHand);
             // If tracking or either pose read fails, the representer keeps its last pose.
             if ((hand.tracked) && (hand.TryGetPosition(out Vector3 localPosition) && hand.TryGetRotation(out Quaternion localRotation)))
             {

@@ -248,7 +248,7 @@ namespace GalteRia.Interaction
 
         private void StartRayGenerator()
         {
-            stopWatch.Start();
+            stopWatch.Reset();
             // If no handle position is available the ray stays hidden, but the started event is
             // still raised with the default position.
             if (interactionDevice.TryGetLocomotionTeleportHandlePosition(out var position))
@@ -283,11 +283,9 @@ namespace GalteRia.Interaction
 
             if (!ignoreTeleportPosition)
             {
-                stopWatch.Stop();
-
-                // Teleport only if a particle hit refreshed the stopwatch within the last 200 ms,
-                // so a stale marker position is not used.
-                if (stopWatch.ElapsedMilliseconds < 200)
+                // Teleport only if a particle hit of this press restarted the stopwatch within the
+                // last 200 ms, so a stale marker position is not used.
+                if (stopWatch.IsRunning && stopWatch.ElapsedMilliseconds < 200)
                 {
                     // Both events carry this component's position, read before and after the move.
                     BeforeTeleportSetPosition?.Invoke(this, new SetTeleportPositionEventArgs(transform.position));

@@ -109,9 +109,10 @@ namespace GalteRia.Interaction
                 x.Triggered += OnTriggerMarkerTriggered;
             });
 
-            // Seeds from the current local Z; eulerAngles.z lies in 0..360, so a tilt of -30 reads
-            // as 330 and is clamped to HigherLimit.
-            RotationAngle = transform.localRotation.eulerAngles.z;
+            // Seeds from the current local Z; eulerAngles.z lies in 0..360, so it is read in
+            // -180..180: a tilt of -30 reads as -30, not 330.
+            var startAngle = transform.localRotation.eulerAngles.z;
+            RotationAngle = startAngle > 180 ? startAngle - 360 : startAngle;
 
         }
 

@@ -131,10 +131,10 @@ namespace GalteRia.Transport
         /// </summary>
         public void ResetToInitial()
         {
-            // Requires a source at index 0; this deactivates the constraint and then drops that
-            // source.
+            // Deactivates the constraint and then drops source 0, if there is one.
             parentConstraint.constraintActive = false;
-            parentConstraint.RemoveSource(0);
+            if (parentConstraint.sourceCount > 0)
+                parentConstraint.RemoveSource(0);
         }
 
         /// <summary>
