@@ -218,7 +218,7 @@ namespace GalteRia.Transport
 
                 // A previous source is dropped first, so the new one is at index 0, where the
                 // offsets are written.
-                if (parentConstraint.sourceCount > 0) parentConstraint.RemoveSource(0);
+                ResetToInitial();
                 parentConstraint.AddSource(new ConstraintSource() { sourceTransform = objectToFollow, weight = 1 });
                 parentConstraint.SetTranslationOffset(0, localMoveVector);
                 parentConstraint.SetRotationOffset(0, localRotation.eulerAngles);
