@@ -166,7 +166,7 @@ namespace GalteRia.Tests
         [Fact]
         public void J17_Switches_ToggleTriggerAndHold_MoveEasedThenRaise_ChainHandsOn()
         {
-            ClickableInteractive toggle = null, tilt = null, trigger = null, hold = null, second = null;
+            ClickableInteractive toggle = null, tilt = null, trigger = null, hold = null, second = null, single = null;
             Host.Load(() =>
             {
                 toggle = Switch(new GameObject("Toggle"), SwitchType.TOGGLE, SwitchAppearance.TRANSLATE, ("Off", Vector3.zero), ("On", new Vector3(0, 0, 0.1f)));
@@ -176,6 +176,7 @@ namespace GalteRia.Tests
                 tilt = Switch(new GameObject("Tilt"), SwitchType.TOGGLE, SwitchAppearance.TILT, ("Down", Vector3.zero), ("Up", new Vector3(30, 0, 0)));
                 trigger = Switch(new GameObject("Trigger"), SwitchType.TRIGGER, SwitchAppearance.TRANSLATE, ("In", Vector3.zero), ("Out", Vector3.right));
                 hold = Switch(new GameObject("Hold"), SwitchType.TRIGGER_AND_HOLD, SwitchAppearance.TRANSLATE, ("Released", Vector3.zero), ("Held", Vector3.right));
+                single = Switch(new GameObject("Single"), SwitchType.TOGGLE, SwitchAppearance.TRANSLATE, ("Bell", Vector3.up));
             });
             var raised = new List<string>();
             EventAggregator.GenericCall += (name, arg) => raised.Add(name);
@@ -223,6 +224,15 @@ namespace GalteRia.Tests
             Host.Frames(60);
             Near(Vector3.zero, hold.transform.localPosition);
             Assert.Equal(new[] { "Held", "Released" }, raised);
+
+            // A toggle with one position stays there and raises its event on each click.
+            raised.Clear();
+            Click(single);
+            Host.Frame();
+            Click(single);
+            Host.Frame();
+            Near(Vector3.up, single.transform.localPosition);
+            Assert.Equal(new[] { "Bell", "Bell" }, raised);
         }
 
         [Fact]

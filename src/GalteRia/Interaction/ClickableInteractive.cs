@@ -124,13 +124,14 @@ namespace GalteRia.Interaction
 
         /// <summary>
         /// Steps one position and ping-pongs at the ends: with 3 positions the index runs
-        /// 0,1,2,1,0,1. A middle index keeps the last direction.
+        /// 0,1,2,1,0,1. A middle index keeps the last direction. A single position stays where it
+        /// is and raises its event again.
         /// </summary>
         IEnumerator Toggle()
         {
             if (SelectedPositionIndex == PositionsEvents.Count - 1)
             {
-                indexIncrement = -1;
+                indexIncrement = PositionsEvents.Count > 1 ? -1 : 0;
             }
             else if (SelectedPositionIndex == 0)
             {
