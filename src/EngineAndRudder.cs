@@ -61,7 +61,8 @@ public class EngineAndRudder : MonoBehaviour {
   // Start is called before the first frame update
   void Start() {
     previousRigidBodyPosition = Rigidbody.transform.position;
-    initialRudderRotation = RudderTransform.localRotation;
+    // The rudder model is optional, as in FixedUpdate.
+    initialRudderRotation = RudderTransform != null ? RudderTransform.localRotation : Quaternion.identity;
 
     // The behaviour is built here with the hull's current position. Its first velocity sample
     // therefore starts from rest, and it exists before the first FixedUpdate calls it.

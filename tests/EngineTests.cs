@@ -270,6 +270,13 @@ namespace GalteRia.Tests
             boat.RudderAngleSplitedNormal = 0.5f;
             Assert.Equal(-4000f, boat.CurrentEngineForce);
             Assert.Equal(45f, boat.CurrentRudderAngle);
+
+            // Without a rudder model the boat still starts and drives.
+            var bare = new GameObject("Bare");
+            Add<EngineAndRudder>(bare, ("Rigidbody", bare.AddComponent<Rigidbody>()), ("EngineForcePoint", bare.transform),
+                ("RudderForcePoint", bare.transform), ("CurrentEngineForce", 4000f));
+            Host.Frames(5);
+            Assert.True(bare.transform.position.z > 0);
         }
 
         [Fact]
