@@ -100,9 +100,9 @@ public class EngineAndRudder : MonoBehaviour {
     }
 
     if (PropellerTransform != null) {
-      // The spin per step grows with the raw engine value. For example, 4000 gives 40 degrees per
-      // step, even inside the thrust dead zone.
-      PropellerTransform.Rotate(new Vector3(0, PropellerTransform.localPosition.y, 0), CurrentEngineForce * 0.01f);
+      // The spin about the local up axis grows with the raw engine value. For example, 4000 gives
+      // 40 degrees per step, even inside the thrust dead zone.
+      PropellerTransform.Rotate(Vector3.up, CurrentEngineForce * 0.01f);
     }
   }
 
