@@ -270,6 +270,19 @@ namespace GalteRia.Tests
             });
             Host.Frame();
             controller.ControllerState = InteractionControllerState.Editor;
+            var stopped = new List<string>();
+            controller.InteractionStopped += (i, p, r) => stopped.Add(i.Name);
+            // In Editor state a hold on nothing (once any selection is dropped) starts and stops no handle.
+            void HoldOnNothing()
+            {
+                MouseTo((10, 700));
+                Host.Frames(3);
+                Host.Press(0);
+                Host.Frames(3);
+                Host.Release(0);
+                Host.Frames(2);
+            }
+            HoldOnNothing();
             // Opened and closed without a drag: the copy goes, the colliders come back.
             crate.StartEditorInteraction(crate.transform.position, Quaternion.identity);
             Host.Frame();
@@ -306,6 +319,9 @@ namespace GalteRia.Tests
             Assert.True(moved.x > 0.1f);
             Assert.Equal(0f, moved.y, 4);
             Near(crateStart + moved, crate.transform.position);
+            Assert.Equal(new[] { handle.Name }, stopped);
+            HoldOnNothing();
+            Assert.Equal(new[] { handle.Name }, stopped);
 
             var position = crate.transform.position;
             crate.StopEditorInteraction();

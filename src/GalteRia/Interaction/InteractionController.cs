@@ -432,9 +432,9 @@ namespace GalteRia.Interaction
         {
             IInteractive interactive = interactiveInteractionGameObject;
 
-            // Frames without an interaction point are skipped, leaving the target where it last
-            // was.
-            if (interactionDevice.TryGetInteractionPoint(out Vector3 devicePosition, interactive))
+            // Frames without an interaction point, or without a started interaction, are skipped,
+            // leaving the target where it last was.
+            if (interactive != null && interactionDevice.TryGetInteractionPoint(out Vector3 devicePosition, interactive))
             {
                 debug.Log($"==>>==>> RunInteraction with {interactiveInteractionGameObject.Name}  devicePosition {devicePosition}");
 
@@ -446,6 +446,14 @@ namespace GalteRia.Interaction
         private void StopInteraction()
         {
             IInteractive interactive = interactiveInteractionGameObject;
+
+            // In Editor state a hold may end without a started handle drag; there is nothing to
+            // stop then, and a stopped target is not stopped again.
+            if (interactive == null)
+            {
+                return;
+            }
+            interactiveInteractionGameObject = null;
 
             interactive.StopInteraction();
             // Vector3.one is a fixed value here, not a device position.
