@@ -74,6 +74,37 @@ namespace GalteRia.Tests
             Near(landing, player.transform.position);
         }
 
+        /// <summary>A mouse that has no teleport handle position to give.</summary>
+        class MouseWithoutHandle : InteractionDeviceMouse
+        {
+            public override bool TryGetLocomotionTeleportHandlePosition(out Vector3 position)
+            {
+                position = default;
+                return false;
+            }
+        }
+
+        [Fact]
+        public void J21_ArcTeleport_WithoutHandlePosition_ShowsNothingAndMovesNothing()
+        {
+            LocomotionArcBehavior arc = null;
+            Host.Load(() =>
+            {
+                InteractionController controller;
+                (player, camera, controller) = Player(false);
+                player.AddComponent<MouseWithoutHandle>();
+                arc = Add<LocomotionArcBehavior>(player, ("ArcGeneratorPrefab", ArcPrefab()));
+                controller.LocomotionBehavior = arc;
+            });
+            Host.Frame();
+            Host.Press(0);
+            Host.Frames(3);
+            Host.Release(0);
+            Host.Frames(2);
+            Near(Vector3.zero, player.transform.position);
+            Assert.False(arc.RayGeneratorHandle.activeSelf);
+        }
+
         [Fact]
         public void J22_ParticleTeleport_MarkerFollowsLandings_ReleaseMovesOnlyWithin200ms()
         {

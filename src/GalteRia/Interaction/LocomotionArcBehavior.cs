@@ -129,6 +129,12 @@ namespace GalteRia.Interaction
             RayGeneratorMarker.SetActive(false);
             RayGeneratorHandle.SetActive(false);
             RayGeneratorHandle.transform.SetParent(transform);
+            // Without a handle position StartRayGenerator made no arc: there is nothing to land
+            // on or to remove.
+            if (arcGenerator == null)
+            {
+                return;
+            }
             if (!ignoreTeleportPosition)
             {
                 if (arcGenerator.Hit.HasHit)
@@ -146,9 +152,11 @@ namespace GalteRia.Interaction
                 }
             }
 
-            // Unsubscribe before Destroy; a fresh arc object is instantiated on every start.
+            // Unsubscribe before Destroy and drop the reference; a fresh arc object is instantiated
+            // on every start.
             arcGenerator.HitTarget -= ArcGenerator_HitTarget;
             Destroy(arcGeneratorObject);
+            arcGenerator = null;
         }
 
         /// <summary>
