@@ -10,6 +10,13 @@ public class FireLightForUnityLight : MonoBehaviour {
   }
 
   /// <summary>
+  /// A destroyed component leaves the static event, so later broadcasts no longer reach it.
+  /// </summary>
+  void OnDestroy() {
+    EventAggregator.GenericCall -= OnGenericCall;
+  }
+
+  /// <summary>
   /// Only the "ChangeFireLightStatus" message is handled. Its argument is cast to bool, so any
   /// other payload type throws. Objects without a Light ignore the message.
   /// </summary>

@@ -121,6 +121,12 @@ namespace GalteRia.Tests
             Turn(knob, -30);
             Host.Frames(30);
             Assert.Equal(0f, engine.EngineSpeed);
+
+            // Once the client is destroyed, the markers' events no longer reach the engine.
+            Object.Destroy(engine.GetComponent<EventAggregatorClient>());
+            Turn(knob, 30);
+            Host.Frames(5);
+            Assert.Equal(0f, engine.EngineSpeed);
         }
 
         (Rigidbody boat, DieselEngineController engine, PropellerController propeller) Boat(bool wheelEffect = false)

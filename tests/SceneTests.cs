@@ -175,6 +175,14 @@ namespace GalteRia.Tests
             Assert.True(buoy.IsNight);
             Assert.True(relayed.IsNight);
             Assert.True(lamps[0].IsOn);
+
+            // Once its FireLightForUnityLight is destroyed the light stays as it is; the others still follow.
+            Object.Destroy(harbourLight.GetComponent<FireLightForUnityLight>());
+            sun.transform.position = new Vector3(0, 10, -10);
+            Host.Frames(2);
+            Assert.True(harbourLight.enabled);
+            Assert.False(buoy.IsNight);
+            Assert.False(relayed.IsNight);
         }
 
         [Fact]

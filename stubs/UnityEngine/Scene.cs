@@ -1,5 +1,5 @@
 // Stand-in for Unity's player loop (host stand-in, see README.md): the scene's objects, Awake and
-// Start, the frame phases, coroutines, SendMessage, Instantiate and Destroy.
+// Start, the frame phases, coroutines, SendMessage, Instantiate and Destroy (with OnDestroy).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -312,12 +312,14 @@ namespace UnityEngine
             if (obj is GameObject go)
             {
                 for (var i = go.transform.childCount - 1; i >= 0; i--) DestroyNow(go.transform.GetChild(i).gameObject);
+                foreach (var component in go.components.Where(c => c.awoken && !c.destroyed).ToArray()) Call(component, "OnDestroy");
                 go.transform.SetParent(null, true);
                 foreach (var c in go.components) c.destroyed = true;
                 objects.Remove(go);
             }
             else if (obj is Component c)
             {
+                if (c.awoken && !c.destroyed) Call(c, "OnDestroy");
                 c.gameObject.components.Remove(c);
             }
             obj.destroyed = true;

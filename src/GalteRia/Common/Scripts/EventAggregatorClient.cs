@@ -13,6 +13,12 @@ namespace GalteRia.Common.Scripts
         {
             EventAggregator.GenericCall += OnGenericCall;
         }
+
+        // A destroyed client leaves the static event, so later broadcasts no longer reach it.
+        void OnDestroy()
+        {
+            EventAggregator.GenericCall -= OnGenericCall;
+        }
         private void OnGenericCall(string methodName, object arg)
         {
             SendMessage(methodName, arg, SendMessageOptions.DontRequireReceiver);
