@@ -27,6 +27,14 @@ public class HandController : MonoBehaviour {
     }
   }
 
+  // A destroyed hand leaves the controller's events, so the controller no longer calls it.
+  private void OnDestroy() {
+    if (InteractionController != null) {
+      InteractionController.InteractionStarted -= OnInteractionStarted;
+      InteractionController.InteractionStopped -= OnInteractionStopped;
+    }
+  }
+
   private void OnInteractionStarted(IInteractive arg1, Vector3 arg2, Quaternion arg3) {
     if (ShowDebug) {
       Debug.Log("OnInteractionStarted");

@@ -43,6 +43,12 @@ namespace GalteRia.MarineParts
             TriggerEventProvider.TriggerMarkerTriggered += OnTriggerMarkerTriggered;
         }
 
+        // A destroyed controller leaves the provider's event, so the provider no longer calls it.
+        void OnDestroy()
+        {
+            TriggerEventProvider.TriggerMarkerTriggered -= OnTriggerMarkerTriggered;
+        }
+
 
 
         #endregion Unity Methods

@@ -69,6 +69,12 @@ namespace GalteRia.MarineParts
 			EventAggregator.GenericCall += OnGenericCall;
 		}
 
+		// A destroyed controller leaves the static event, so later broadcasts no longer reach it.
+		void OnDestroy()
+		{
+			EventAggregator.GenericCall -= OnGenericCall;
+		}
+
 		private void OnGenericCall(string methodName, object arg2)
 		{
 			if (methodName.Equals(nameof(ChangeFireLightStatus)))

@@ -32,6 +32,12 @@ namespace GalteRia.MarineParts
 			TriggerEventProvider.TriggerMarkerTriggered += OnTriggerMarkerTriggered;
 		}
 
+		// A destroyed controller leaves the provider's event, so the provider no longer calls it.
+		private void OnDestroy()
+		{
+			TriggerEventProvider.TriggerMarkerTriggered -= OnTriggerMarkerTriggered;
+		}
+
 		private void OnTriggerMarkerTriggered(object sender, GalteRia.Interaction.TriggerEventArgs e)
 		{
 			debug.Log($"{this}.{nameof(OnTriggerMarkerTriggered)}: EventName: {e.EventName}");
