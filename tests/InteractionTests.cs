@@ -23,6 +23,8 @@ namespace GalteRia.Tests
             Host.Load(() =>
             {
                 (_, camera, controller) = Player(mouseDevice);
+                // Hidden behind the crate, and first in the scene: the nearer crate is the one pointed at.
+                Box<MoveableInteractive>("Behind", new Vector3(0, 1.7f, 5));
                 crate = Box<MoveableInteractive>("Crate", new Vector3(0, 1.7f, 3));
                 next = Box<MoveableInteractive>("Next", new Vector3(1.5f, 1.7f, 3));
             });

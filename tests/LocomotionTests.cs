@@ -257,6 +257,8 @@ namespace GalteRia.Tests
             GameObject rider = null, passenger = null;
             Host.Load(() =>
             {
+                // A lift under the deck, first in the scene: the rider rides the nearer deck.
+                Box<Transporter>("Lift", new Vector3(0, -1.5f, 0)).transform.localScale = new Vector3(4, 0.5f, 10);
                 var deck = Box<Transporter>("Deck", new Vector3(0, -0.25f, 0));
                 deck.transform.localScale = new Vector3(4, 0.5f, 10);
                 boat = deck.transform;

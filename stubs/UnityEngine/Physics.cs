@@ -203,17 +203,18 @@ namespace UnityEngine
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity)
         {
             var hits = RaycastAll(new Ray(origin, direction), maxDistance);
-            hitInfo = hits.FirstOrDefault();
+            hitInfo = hits.OrderBy(h => h.distance).FirstOrDefault();
             return hits.Length > 0;
         }
 
+        /// <summary>As Unity's, in no promised order: here the colliders' scene order, not by distance.</summary>
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity)
         {
             var hits = new List<RaycastHit>();
             if (ray.direction.sqrMagnitude == 0) return hits.ToArray();
             foreach (var collider in Scene.Live<Collider>().Where(c => c.Active))
                 if (collider.Raycast(ray, maxDistance, out var hit)) hits.Add(hit);
-            return hits.OrderBy(h => h.distance).ToArray();
+            return hits.ToArray();
         }
 
         internal static void Step(float dt)

@@ -192,9 +192,9 @@ namespace GalteRia.Interaction
 			interactive = null;
 			interactivePosition = new Vector3();
 			
-			// RaycastAll gives no guaranteed order, so the first qualifying hit is not always the
-			// nearest one.
-			var hits = Physics.RaycastAll( PlayerCamera.ScreenPointToRay(Input.mousePosition ), MaxSelectionMarkerDistance);
+			// RaycastAll gives no guaranteed order, so the hits are sorted and the nearest
+			// qualifying one is taken.
+			var hits = Physics.RaycastAll( PlayerCamera.ScreenPointToRay(Input.mousePosition ), MaxSelectionMarkerDistance).OrderBy(h => h.distance);
 
 			foreach (var hit in hits)
 			{

@@ -1,3 +1,4 @@
+using System.Linq;
 using GalteRia.Common.Scripts;
 
 using GalteRia.Transport;
@@ -51,14 +52,14 @@ namespace GalteRia.Interaction
             }
 
             // Casts down along the object's own down axis, up to DistanceToGround.
-            var hits = Physics.RaycastAll(new Ray(origin, -transform.up), DistanceToGround);
+            var hits = Physics.RaycastAll(new Ray(origin, -transform.up), DistanceToGround).OrderBy(h => h.distance);
             IsTransporting = false;
             foreach (var hit in hits)
             {
                 debug.DrawLine(origin, hit.point);
                 var hitTransform = hit.collider.transform;
-                // The first hit carrying a Transporter wins; hit order from RaycastAll is not
-                // guaranteed.
+                // The nearest hit carrying a Transporter wins; RaycastAll's own order is not
+                // guaranteed, so the hits are sorted by distance.
                 if (hitTransform.TryGetComponent<Transporter>(out var transporter))
                 {
                     IsTransporting = true;
