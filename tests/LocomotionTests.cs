@@ -217,6 +217,12 @@ namespace GalteRia.Tests
             follower.TeleportPos = new Vector3(3, 0, 5);
             Host.Frame();
             Near(new Vector3(3, 0, 5), follower.transform.position);
+            // Switched off, the follower holds its place while the boat moves, and says it is off.
+            follower.IsFollowingUpdateEnabled = false;
+            boat.position += Vector3.forward;
+            Host.Frame();
+            Near(new Vector3(3, 0, 5), follower.transform.position);
+            Assert.False(follower.IsFollowingUpdateEnabled);
 
             // Not following: the transform itself takes the changes, and the boat no longer carries it.
             follower.SetObjectToFollow(null);

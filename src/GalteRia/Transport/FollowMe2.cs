@@ -59,7 +59,7 @@ namespace GalteRia.Transport
         /// </summary>
         public bool IsFollowingUpdateEnabled
         {
-            get => parentConstraint.isActiveAndEnabled;
+            get => parentConstraint.constraintActive;
             set { parentConstraint.constraintActive = value; }
         }
 
