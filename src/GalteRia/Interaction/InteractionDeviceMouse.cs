@@ -178,7 +178,7 @@ namespace GalteRia.Interaction
 			{
 				var hitPoint = ray.GetPoint(enterValue);
 				Debug.Log($"TryGetLocomotionTeleportLookAtPosition {hitPoint} {teleportHandleStartPosition}");
-				Debug.DrawRay( teleportHandleStartPosition, hitPoint);
+				Debug.DrawLine( teleportHandleStartPosition, hitPoint);
 				position = hitPoint;
 				result = true;
 			}

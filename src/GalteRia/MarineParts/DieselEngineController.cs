@@ -112,9 +112,9 @@ namespace GalteRia.MarineParts
                 if (EngineSpeed > 0)
                 {
                     // While stopped but still turning, the target of -0.7 pulls speed below idle.
-                    // From 900 RPM: -0.14 * 2600 + 900 = 536. The next negative result falls into
-                    // the branch that sets 0.
-                    EngineSpeed = CalculateEngineSpeed(-0.7f, out float actualThrottle);
+                    // From 900 RPM: -0.14 * 2600 + 900 = 536. A result below 0 is held at 0, and
+                    // the next step falls into the branch that sets 0.
+                    EngineSpeed = Mathf.Max(0, CalculateEngineSpeed(-0.7f, out float actualThrottle));
                     currentThottle = actualThrottle;
                 }
                 else

@@ -54,7 +54,7 @@ namespace GalteRia.MarineParts
 
 		void FixedUpdate()
 		{
-			if (EngineForcePoint != null && BoatRigidbody != null)
+			if (EngineForcePoint != null && BoatRigidbody != null && DieselEngine is not null)
 			{
 				var forceDir = EngineForcePoint.forward;
 				// PropellerForce is public because RudderController reads it each physics step; a
