@@ -75,7 +75,7 @@ namespace GalteRia.MarineParts
 		}
 
 		/// <summary>
-		/// Fixed always returns false, so with it a Y group never runs; Mo does nothing.
+		/// Each type reports the end of its round, so the Y group runs after it; Mo does nothing.
 		/// </summary>
 		private bool ProcessFireType(FireLightGruppeType gruppenType, FireLightType feuerArt, float wiederkehr, int gruppen, FireLightColor fireLightColor)
 		{
@@ -85,7 +85,7 @@ namespace GalteRia.MarineParts
 			switch (feuerArt)
 			{
 				case FireLightType.F:
-					Fixed();
+					doneFireLightType = Fixed();
 					break;
 				case FireLightType.Iso:
 					doneFireLightType = Isophase(wiederkehr);
@@ -115,10 +115,10 @@ namespace GalteRia.MarineParts
 			return doneFireLightType;
 		}
 
-		private void Fixed()
+		private bool Fixed()
 		{
 			// Keine Wiederkehr angegeben, deshalb 1 Sekunde 
-			ProcessFlash(1f, 1, 1000, 0);
+			return ProcessFlash(1f, 1, 1000, 0);
 		}
 
 		private bool Isophase(float wiederkehr)
