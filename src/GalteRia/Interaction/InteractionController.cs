@@ -85,7 +85,7 @@ namespace GalteRia.Interaction
             }
             else
             {
-                rightHandRepresenter = UnityEngine.Object.Instantiate(RightHandRepresenter) as GameObject;
+                rightHandRepresenter = Instantiate(RightHandRepresenter);
             }
 
             locomotionController = new LocomotionController(followMe, false);
@@ -345,7 +345,7 @@ namespace GalteRia.Interaction
             }
             else
             {
-                SelectionMarker = Instantiate(SelectionMarker) as GameObject;
+                SelectionMarker = Instantiate(SelectionMarker);
             }
         }
 

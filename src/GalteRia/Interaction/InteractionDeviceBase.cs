@@ -1,5 +1,4 @@
 using System;
-using GalteRia.Interaction;
 using UnityEngine;
 using GalteRia.Common.Scripts;
 

@@ -11,7 +11,7 @@ namespace GalteRia.Interaction
     [RequireComponent(typeof(Rigidbody))]
     public abstract class InteractiveBase : MonoBehaviour, IInteractive
     {
-        internal GalteRia.Common.Scripts.DeBug debug;
+        internal DeBug debug;
 
         private bool isSelected;
         protected Vector3 initialPosition;
@@ -26,7 +26,7 @@ namespace GalteRia.Interaction
 
         protected virtual void Start()
         {
-            debug = new GalteRia.Common.Scripts.DeBug(ShowDebug);
+            debug = new DeBug(ShowDebug);
 
             if (gameObject.TryGetComponent<Rigidbody>(out Rigidbody rigidbody))
             {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using debug = GalteRia.Common.Scripts.DeBug;
+using GalteRia.Common.Scripts;
 namespace GalteRia.Interaction
 {
     /// <summary>
@@ -9,7 +9,7 @@ namespace GalteRia.Interaction
     public abstract class LocomotionBehaviourBase : MonoBehaviour
     {
 
-        protected GalteRia.Common.Scripts.DeBug debug;
+        protected DeBug debug;
         public bool ShowDebug;
 
         protected LocomotionController locomotionController;
@@ -18,7 +18,7 @@ namespace GalteRia.Interaction
 
         public void Initialize(LocomotionController locomotionController, IInteractionDevice interactionDevice)
         {
-            this.debug = new GalteRia.Common.Scripts.DeBug(ShowDebug);
+            this.debug = new DeBug(ShowDebug);
 
             this.locomotionController = locomotionController;
             this.interactionDevice = interactionDevice;

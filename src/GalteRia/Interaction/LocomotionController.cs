@@ -1,4 +1,4 @@
-using debug = GalteRia.Common.Scripts.DeBug;
+using GalteRia.Common.Scripts;
 using GalteRia.Transport;
 using System;
 using UnityEngine;
@@ -12,7 +12,7 @@ namespace GalteRia.Interaction
         /// start.
         /// </summary>
         bool isInLocomotion;
-        private GalteRia.Common.Scripts.DeBug debug;
+        private DeBug debug;
 
         public event Action BeginLocomotion;
         public event Action ContinueLocomotion;
@@ -20,7 +20,7 @@ namespace GalteRia.Interaction
         public event Action CancelLocomotion;
         public LocomotionController(IFollowMe followMe, bool showDebug = false)
         {
-            this.debug = new GalteRia.Common.Scripts.DeBug(showDebug);
+            this.debug = new DeBug(showDebug);
             FollowMe = followMe;
         }
 

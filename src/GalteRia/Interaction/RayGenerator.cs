@@ -96,7 +96,7 @@ namespace GalteRia.Interaction
 
             // The collider component must sit on the particle system's own object to receive its
             // collision messages.
-            particleCollider = ((RayGeneratorParticleSystem.transform as Transform).gameObject).AddComponent<ParticleCollider>();
+            particleCollider = RayGeneratorParticleSystem.gameObject.AddComponent<ParticleCollider>();
             particleCollider.ParticleCollided += OnParticleCollided;
             colliderEventArgs = new List<ParticleCollider.ParticleCollidesEventArgs>();
         }

@@ -72,7 +72,7 @@ namespace GalteRia.Interaction
         protected virtual void Start()
         {
             base.Start();
-            startTransformUp = (this.transform).up;
+            startTransformUp = transform.up;
             // Assumes LeftLimit is negative and RightLimit positive; with -90 and 90 the range is
             // 180.
             absRotationAngleRange = Math.Abs(RightLimit) + Math.Abs(LeftLimit);

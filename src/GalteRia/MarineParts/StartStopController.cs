@@ -38,7 +38,7 @@ namespace GalteRia.MarineParts
 			TriggerEventProvider.TriggerMarkerTriggered -= OnTriggerMarkerTriggered;
 		}
 
-		private void OnTriggerMarkerTriggered(object sender, GalteRia.Interaction.TriggerEventArgs e)
+		private void OnTriggerMarkerTriggered(object sender, TriggerEventArgs e)
 		{
 			debug.Log($"{this}.{nameof(OnTriggerMarkerTriggered)}: EventName: {e.EventName}");
 			if (e.EventName == StartEngineEventName)
