@@ -282,9 +282,6 @@ namespace GalteRia.Interaction
         // Update is called once per frame
         void LateUpdate()
         {
-            Vector3 pos = transform.position;
-            Quaternion rot = transform.rotation;
-
             interactionDevice.BeginLateUpdate();
                        
             debug.Log($">>> InteractionController: GetMainButtonPressed {interactionDevice.IsMainButtonPressed}  GetMainButtonHold {interactionDevice.IsMainButtonHold}  GetMainButtonReleased {interactionDevice.IsMainButtonReleased}");

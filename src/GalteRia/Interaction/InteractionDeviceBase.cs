@@ -314,18 +314,16 @@ namespace GalteRia.Interaction
 		/// </summary>
 		public virtual bool TryGetLocomotionTeleportHandlePosition(out Vector3 position)
 		{
-			var result = false;
 			position = new Vector3();
 			
-			return result;
+			return false;
 		}
 		
 		public virtual bool TryGetLocomotionTeleportLookAtPosition(out Vector3 position)
 		{
-			var result = false;
 			position = new Vector3();
 			
-			return result;
+			return false;
 		}
 
 		/// <summary>
@@ -333,20 +331,17 @@ namespace GalteRia.Interaction
 		/// </summary>
 		public virtual bool TryGetInteractive(out IInteractive interactive, out Vector3 interactivePosition)
 		{
-			var result = false;
 			interactive = null;
 			interactivePosition = new Vector3();
 			
-			return result;
+			return false;
 		}
 		
 		public virtual bool TryGetInteractionPoint(out Vector3 interactionDevicePosition, IInteractive selectedInteractive)
 		{
-			var result = false;
-			
 			interactionDevicePosition = new Vector3();
 			
-			return result;
+			return false;
 		}
 		
 

@@ -151,8 +151,7 @@ namespace GalteRia.Interaction
 			plane.SetNormalAndPosition(PlayerCamera.transform.forward, PlayerCamera.transform.position + PlayerCamera.transform.forward * 1.1f );
 
 			var ray = PlayerCamera.ScreenPointToRay( Input.mousePosition);
-			var enterValue = 0.0f;
-			if (plane.Raycast(ray, out enterValue))
+			if (plane.Raycast(ray, out var enterValue))
 			{
 				var hitPoint = ray.GetPoint(enterValue);
 				position = hitPoint + PlayerCamera.transform.forward * RayGeneratorHandleDistanceFactor;
@@ -173,8 +172,7 @@ namespace GalteRia.Interaction
 			plane.SetNormalAndPosition(PlayerCamera.transform.forward, PlayerCamera.transform.position + PlayerCamera.transform.forward * 1.1f );
 
 			var ray = PlayerCamera.ScreenPointToRay( Input.mousePosition);
-			var enterValue = 0.0f;
-			if (plane.Raycast(ray, out enterValue))
+			if (plane.Raycast(ray, out var enterValue))
 			{
 				var hitPoint = ray.GetPoint(enterValue);
 				Debug.Log($"TryGetLocomotionTeleportLookAtPosition {hitPoint} {teleportHandleStartPosition}");

@@ -135,21 +135,13 @@ namespace GalteRia.Interaction
                 stopWatch.Restart();
                 var particleCollisionEvent = lastEventArgs.ParticleCollisionEvents[lastEventArgs.ParticleCollisionEvents.Count - 1];
                 var intersection = particleCollisionEvent.intersection;
-                var velocity = particleCollisionEvent.velocity;
                 var normal = particleCollisionEvent.normal;
 
-
-                if (RayGeneratorMarker.transform.parent != null)
-                {
-                    var isEqual = RayGeneratorMarker.transform.parent.Equals(lastEventArgs.HitObject);
-                }
-
-                var gameObjectIntersection = intersection;
                 // Corrects for the hit object moving since the collision: if it was at (0,0,0)
                 // then and is now at (1,0,0), the delta is (-1,0,0) and the marker shifts by +1 in
                 // x.
                 var colliderObjDelta = lastEventArgs.HitObjPosAtColliderTime - lastEventArgs.HitObject.transform.position;
-                RayGeneratorMarker.transform.position = gameObjectIntersection - colliderObjDelta;
+                RayGeneratorMarker.transform.position = intersection - colliderObjDelta;
                 // Points the marker's forward axis along the surface normal.
                 RayGeneratorMarker.transform.rotation = Quaternion.LookRotation(normal);
             }

@@ -200,9 +200,7 @@ namespace GalteRia.Interaction
         /// </summary>
         private float CalculateNormal(float absRotationAngle)
         {
-            var result = (Math.Abs(LeftLimit) + absRotationAngle) / absRotationAngleRange;
-
-            return result;
+            return (Math.Abs(LeftLimit) + absRotationAngle) / absRotationAngleRange;
         }
 
         /// <summary>

@@ -39,8 +39,7 @@ namespace GalteRia.MarineParts
         private void Update()
         {
             // rotate the ship to the compas north
-            Vector3 eulerAngles = new Vector3(0, 0, 0);
-            Quaternion toRotation = Quaternion.Euler(eulerAngles) * Quaternion.LookRotation(North);
+            Quaternion toRotation = Quaternion.LookRotation(North);
 
             // LearpSpeed is a per-frame fraction clamped to 0..1: 0 never turns and 1 snaps at
             // once. The turn rate depends on frame rate.

@@ -28,10 +28,7 @@ namespace GalteRia.MarineParts
 		void Start()
 		{
 			debug = new DeBug(ShowDebug);
-			if (TryGetComponent<LODGroup>(out var isLODGroup))
-			{
-				lodGroup = isLODGroup;
-			}
+			TryGetComponent(out lodGroup);
 
 			foreach (var item in Needles)
 			{

@@ -175,10 +175,9 @@ namespace GalteRia.Transport
                 Vector3 rotationVector = absRotation - transform.rotation.eulerAngles;
                 // the local move vector in the local coord of the Follow object
                 Vector3 localMoveVector = ObjectToFollow.InverseTransformPoint(rotationVector);
-                Vector3 localRotationEuler = absRotation;
                 // The target rotation is expressed relative to the followed object's rotation,
                 // which is the form the rotation offset uses.
-                Quaternion localRotation = Quaternion.Inverse(ObjectToFollow.rotation) * Quaternion.Euler(localRotationEuler);
+                Quaternion localRotation = Quaternion.Inverse(ObjectToFollow.rotation) * Quaternion.Euler(absRotation);
                 Vector3 newTranslation = localMoveVector + parentConstraint.GetRotationOffset(0);
                 debug.Log($"parentConstraint.GetRotationOffset(0) {parentConstraint.GetRotationOffset(0)} absRotation {absRotation} newTranslationOffset {newTranslation} localMoveVector{localMoveVector}");
                 parentConstraint.SetRotationOffset(0, localRotation.eulerAngles);
@@ -200,21 +199,14 @@ namespace GalteRia.Transport
 
             if (objectToFollow != null)
             {
-                Vector3 localPosition = transform.position;
-                Vector3 localEulerRotation = transform.rotation.eulerAngles;
-
-                Vector3 moveVector = localPosition - objectToFollow.position;
+                Vector3 moveVector = transform.position - objectToFollow.position;
                 // Offset of the current position from the followed object, in its rotated frame,
                 // so the object stays in place when the constraint starts.
                 Vector3 localMoveVector = objectToFollow.InverseTransformDirection(moveVector);
 
-                Vector3 rotationVector = localEulerRotation - objectToFollow.rotation.eulerAngles;
-                Vector3 localRotationVector = objectToFollow.InverseTransformPoint(rotationVector);
-
-                Vector3 localRotationEuler = localEulerRotation;
                 // Inverse(parent) * own rotation gives the rotation relative to the parent, which
                 // keeps the current orientation on activation.
-                Quaternion localRotation = Quaternion.Inverse(objectToFollow.rotation) * Quaternion.Euler(localRotationEuler);
+                Quaternion localRotation = Quaternion.Inverse(objectToFollow.rotation) * Quaternion.Euler(transform.rotation.eulerAngles);
 
                 // A previous source is dropped first, so the new one is at index 0, where the
                 // offsets are written.
