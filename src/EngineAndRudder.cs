@@ -161,24 +161,24 @@ public class EngineAndRudder : MonoBehaviour {
 
     public float Calculate(float currentRudderAngle, Vector3 engineForceDirection, float currentEngineForce, Vector3 rigidBodyPosition) {
 
-      var m = 60f;
+      var highRudderCutting = 60f;
 
       var radianAngle = currentRudderAngle * Mathf.PI / 180.0f;
       var angleAdjustedValue = 0f;
 
 
 
-      if (currentRudderAngle >= -m && currentRudderAngle <= m) {
+      if (currentRudderAngle >= -highRudderCutting && currentRudderAngle <= highRudderCutting) {
         // Inside ±60 degrees this is sin(1.5 × radians). At 60 degrees that is sin(π/2) = 1.
-        angleAdjustedValue = Mathf.Sin(90f / m * radianAngle);
+        angleAdjustedValue = Mathf.Sin(90f / highRudderCutting * radianAngle);
       }
-      else if (currentRudderAngle > m && currentRudderAngle <= 90f) {
+      else if (currentRudderAngle > highRudderCutting && currentRudderAngle <= 90f) {
         // This branch starts at 1 when the angle is 60 and drops to 0 at 90, so the curve stays
         // continuous with the branch above.
-        angleAdjustedValue = -Mathf.Cos(90f / (90f - m) * (radianAngle - (m / 90f * Mathf.PI)));
+        angleAdjustedValue = -Mathf.Cos(90f / (90f - highRudderCutting) * (radianAngle - (highRudderCutting / 90f * Mathf.PI)));
       }
-      else if (currentRudderAngle >= -90f && currentRudderAngle < -m) {
-        angleAdjustedValue = Mathf.Cos(90f / (90f - m) * (radianAngle - (m / 90f * Mathf.PI)));
+      else if (currentRudderAngle >= -90f && currentRudderAngle < -highRudderCutting) {
+        angleAdjustedValue = Mathf.Cos(90f / (90f - highRudderCutting) * (radianAngle - (highRudderCutting / 90f * Mathf.PI)));
       }
 
       // This is called from FixedUpdate, where Time.deltaTime returns the fixed step. The result

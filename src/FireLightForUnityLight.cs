@@ -20,9 +20,9 @@ public class FireLightForUnityLight : MonoBehaviour {
   /// Only the "ChangeFireLightStatus" message is handled. Its argument is cast to bool, so any
   /// other payload type throws. Objects without a Light ignore the message.
   /// </summary>
-  private void OnGenericCall(string methodName, object arg2) {
+  private void OnGenericCall(string methodName, object arg) {
     if (methodName.Equals("ChangeFireLightStatus") && TryGetComponent<Light>(out var light)) {
-      light.enabled = (bool)arg2;
+      light.enabled = (bool)arg;
     }
   }
 

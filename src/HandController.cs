@@ -35,14 +35,14 @@ public class HandController : MonoBehaviour {
     }
   }
 
-  private void OnInteractionStarted(IInteractive arg1, Vector3 arg2, Quaternion arg3) {
+  private void OnInteractionStarted(IInteractive interactive, Vector3 position, Quaternion rotation) {
     if (ShowDebug) {
       Debug.Log("OnInteractionStarted");
     }
     BendFinger();
   }
 
-  private void OnInteractionStopped(IInteractive arg1, Vector3 arg2, Quaternion arg3) {
+  private void OnInteractionStopped(IInteractive interactive, Vector3 position, Quaternion rotation) {
     if (ShowDebug) {
       Debug.Log("OnInteractionStopped");
     }

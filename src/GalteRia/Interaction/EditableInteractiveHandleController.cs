@@ -53,7 +53,7 @@ namespace GalteRia.Interaction {
             }
         }
 
-        public void StartEditorInteraction(IInteractive interactive, Vector3 position, Quaternion arg3)
+        public void StartEditorInteraction(IInteractive interactive, Vector3 position, Quaternion rotation)
         {
             if (ShowDebug) Debug.Log($"OnEditorInteractionStarted {interactive}  position {position}");
 
@@ -154,7 +154,7 @@ namespace GalteRia.Interaction {
         /// Any handle ending its interaction re-enables all colliders, undoing the disable in
         /// OnInteractionStarted.
         /// </summary>
-        private void OnInteractionStopped(IInteractive arg1)
+        private void OnInteractionStopped(IInteractive interactive)
         {
             foreach( var handle in allHandles)
             {

@@ -98,13 +98,13 @@ namespace GalteRia.Interaction
 
             debug.Log($"interactionDeviceList count {interactionDeviceList.Count()}");
 
-            foreach (var interactionArg in interactionDeviceList)
+            foreach (var candidateDevice in interactionDeviceList)
             {
-                interactionArg.Initialize(rightHandRepresenter, locomotionController);
+                candidateDevice.Initialize(rightHandRepresenter, locomotionController);
 
-                if (interactionArg.IsAvailable)
+                if (candidateDevice.IsAvailable)
                 {
-                    interactionDevice = interactionArg;
+                    interactionDevice = candidateDevice;
                     break;
                 }
             }
@@ -320,10 +320,10 @@ namespace GalteRia.Interaction
 
         public event Action EditorInteractionStopped;
 
-        protected virtual void RaiseEditorInteractionStarted(IInteractive interactiveObject, Vector3 interactionPoint, Quaternion arg3)
+        protected virtual void RaiseEditorInteractionStarted(IInteractive interactiveObject, Vector3 interactionPoint, Quaternion interactionRotation)
         {
             debug.Log("RaiseEditorInteractionStarted");
-            this.EditorInteractionStarted?.Invoke(interactiveObject, interactionPoint, arg3);
+            this.EditorInteractionStarted?.Invoke(interactiveObject, interactionPoint, interactionRotation);
         }
 
         protected virtual void RaiseEditorInteractionStopped()
@@ -457,11 +457,11 @@ namespace GalteRia.Interaction
             RaiseInteractionStopped(interactive, Vector3.one, Quaternion.identity);
         }
 
-        protected virtual void RaiseInteractionStarted(IInteractive interactiveObject, Vector3 interactionPoint, Quaternion arg3)
+        protected virtual void RaiseInteractionStarted(IInteractive interactiveObject, Vector3 interactionPoint, Quaternion interactionRotation)
         {
             debug.Log("RaiseInteractionStarted");
 
-            this.InteractionStarted?.Invoke(interactiveObject, interactionPoint, arg3);
+            this.InteractionStarted?.Invoke(interactiveObject, interactionPoint, interactionRotation);
         }
 
         protected virtual void RaiseInteractionStopped(IInteractive interactiveObject, Vector3 devicePosition, Quaternion deviceRotation)

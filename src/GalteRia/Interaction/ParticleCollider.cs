@@ -29,9 +29,9 @@ namespace GalteRia.Interaction
             {
                 // The same list is reused for every call and overwritten each time, so the event
                 // args hold a live reference instead of a snapshot.
-                var ncollisionEvents = particleSys.GetCollisionEvents(other, collisionEvents);
+                var numCollisionEvents = particleSys.GetCollisionEvents(other, collisionEvents);
 
-                Debug.Log($"numCollisionEvents {ncollisionEvents}");
+                Debug.Log($"numCollisionEvents {numCollisionEvents}");
 
                 ParticleCollided?.Invoke(this, new ParticleCollidesEventArgs(other, collisionEvents));
 

@@ -292,14 +292,14 @@ namespace GalteRia.Interaction
 
         #region Protected methods
 
-        protected virtual void RaiseRayGeneratorStarted(Vector3 arg1, Quaternion arg2)
+        protected virtual void RaiseRayGeneratorStarted(Vector3 position, Quaternion rotation)
         {
-            RayGeneratorStarted?.Invoke(arg1, arg2);
+            RayGeneratorStarted?.Invoke(position, rotation);
         }
 
-        protected virtual void RaiseRayGeneratorStopped(Vector3 arg1, Quaternion arg2)
+        protected virtual void RaiseRayGeneratorStopped(Vector3 position, Quaternion rotation)
         {
-            RayGeneratorStopped?.Invoke(arg1, arg2);
+            RayGeneratorStopped?.Invoke(position, rotation);
         }
 
         #endregion Protected methods

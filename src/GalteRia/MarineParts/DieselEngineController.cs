@@ -162,19 +162,19 @@ namespace GalteRia.MarineParts
         /// <param name="throttle"></param>
         /// <param name="actualThrottle"></param>
         /// <returns>Engine speed in RPM in the range between Idle and Maximum</returns>
-        private float CalculateEngineSpeed(float throttle, out float currentThrottle)
+        private float CalculateEngineSpeed(float throttle, out float actualThrottle)
         {
             // Maps RPM to 0 at idle and 1 at maximum. For example, 2200 gives (2200 - 900) / 2600
             // = 0.5.
-            currentThrottle = (EngineSpeed - IdleSpeed) / (MaxEngineSpeed - IdleSpeed);
+            actualThrottle = (EngineSpeed - IdleSpeed) / (MaxEngineSpeed - IdleSpeed);
 
             // Each step closes (1 - Inertia) of the gap. With 0.8 that is 20 %: going from 0.5
             // toward 1 gives 0.6, which is 2460 RPM.
-            float increment = (1 - Inertia) * (throttle - currentThrottle);
+            float increment = (1 - Inertia) * (throttle - actualThrottle);
 
             // Not clamped: a target below 0 drives speed under idle, and a target above 1 drives
             // it past maximum.
-            return (currentThrottle + increment) * (MaxEngineSpeed - IdleSpeed) + IdleSpeed;
+            return (actualThrottle + increment) * (MaxEngineSpeed - IdleSpeed) + IdleSpeed;
         }
 
         #endregion Unity Methods

@@ -75,11 +75,11 @@ namespace GalteRia.MarineParts
 			EventAggregator.GenericCall -= OnGenericCall;
 		}
 
-		private void OnGenericCall(string methodName, object arg2)
+		private void OnGenericCall(string methodName, object arg)
 		{
 			if (methodName.Equals(nameof(ChangeFireLightStatus)))
 			{
-				IsNight = (bool)arg2;
+				IsNight = (bool)arg;
 			}
 		}
 

@@ -29,11 +29,11 @@ namespace GalteRia.MarineParts
 
 		public float Calculate(float currentRudderAngle, Vector3 engineForceDirection, float currentEngineForce, Vector3 rigidBodyPosition)
 		{
-			// Only Calculate2 is used; Calculate1 is never called.
-			return Calculate2(currentRudderAngle, engineForceDirection, currentEngineForce, rigidBodyPosition);
+			// Only CalculateSinus is used; CalculateLinear is never called.
+			return CalculateSinus(currentRudderAngle, engineForceDirection, currentEngineForce, rigidBodyPosition);
 		}
 
-		private float Calculate1(float currentRudderAngle, Vector3 engineForceDirection, float currentEngineForce, Vector3 rigidBodyPosition)
+		private float CalculateLinear(float currentRudderAngle, Vector3 engineForceDirection, float currentEngineForce, Vector3 rigidBodyPosition)
 		{
 			//Calculate the velocity of the boat in the correct direction
 			var boatVelocity = (rigidBodyPosition - previousRigidBodyPosition) / Time.deltaTime;
@@ -55,7 +55,7 @@ namespace GalteRia.MarineParts
 			return currentFactor * forceFromRudder * rudderAngleAdjustment;
 		}
 
-		private float Calculate2(float currentRudderAngle, Vector3 engineForceDirection, float currentEngineForce, Vector3 rigidBodyPosition)
+		private float CalculateSinus(float currentRudderAngle, Vector3 engineForceDirection, float currentEngineForce, Vector3 rigidBodyPosition)
 		{
 			var engineForceVector = engineForceDirection * currentEngineForce * engineForceAdjustment;
 

@@ -43,12 +43,12 @@ namespace GalteRia.MarineParts
 		{
 			if (DieselEngine is not null)
 			{
-				var gearSpeed = DieselEngine.EngineSpeed;
-				debug.Log($"EngineSpeed: {gearSpeed}");
+				var engineSpeed = DieselEngine.EngineSpeed;
+				debug.Log($"EngineSpeed: {engineSpeed}");
 				// This maps speed against the span of the scale without subtracting
 				// StartScaleValue; with the defaults, 1500 gives 0.5 of 270°, which is 135°.
-				float gearSpeedFactor = DieselEngine.EngineSpeed / (EndScaleValue - StartScaleValue);
-				float rotAngle = gearSpeedFactor * (EndScaleAngle - StartScaleAngle);
+				float engineSpeedFactor = engineSpeed / (EndScaleValue - StartScaleValue);
+				float rotAngle = engineSpeedFactor * (EndScaleAngle - StartScaleAngle);
 
 				needles.ForEach(x => x.SetRotation(rotAngle));
 			}

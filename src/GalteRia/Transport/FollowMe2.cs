@@ -140,7 +140,7 @@ namespace GalteRia.Transport
         /// <summary>
         /// Sets the local transfom position to specified absPosition according to the ParentConstraint parent object
         /// </summary>
-        /// <param name="absolutePosition"></param>
+        /// <param name="absPosition"></param>
         public void SetAbsTransformPosition(Vector3 absPosition)
         {
             // IsFollowing needs both ObjectToFollow set and a constraint source present.
@@ -166,7 +166,7 @@ namespace GalteRia.Transport
         /// <summary>
         /// Sets transform to the aboslutePosition according to the parent ParentConstraint object
         /// </summary>
-        /// <param name="absoluteRotation"></param>
+        /// <param name="absRotation"></param>
         public void SetAbsTransformRotation(Vector3 absRotation)
         {
             if (IsFollowing)
