@@ -19,7 +19,7 @@ public class HelpController : MonoBehaviour {
   // Start is called before the first frame update
   void Start() {
     // Help starts out visible.
-    SetObjetcsActivation(true);
+    SetObjectsActivation(true);
   }
 
   // Update is called once per frame
@@ -27,16 +27,16 @@ public class HelpController : MonoBehaviour {
     // While an IMGUI control is held (hotControl != 0), the key is ignored. The returns stop the
     // same key from showing and then hiding help in one frame when OnKey equals OffKey.
     if (!isHelpVisible && Input.GetKeyDown(OnKey) && GUIUtility.hotControl == 0) {
-      SetObjetcsActivation(true);
+      SetObjectsActivation(true);
       return;
     }
     if (isHelpVisible && Input.GetKeyDown(OffKey) && GUIUtility.hotControl == 0) {
-      SetObjetcsActivation(false);
+      SetObjectsActivation(false);
       return;
     }
   }
 
-  private void SetObjetcsActivation(bool isActive) {
+  private void SetObjectsActivation(bool isActive) {
     isHelpVisible = isActive;
     // HelpObjects and its entries must be assigned, otherwise this throws.
     foreach (var item in HelpObjects) {

@@ -26,7 +26,7 @@ namespace GalteRia.Interaction {
         private bool isInit = false;
         private List<EditorHandle> allHandles;
         private EditableInteractive editableInteractive;
-        private IFollowMe ediatableObjectFollowMe;
+        private IFollowMe editableObjectFollowMe;
 
         /// <summary>
         /// Each EditorHandle records its handle's local pose here, so the handles must already sit
@@ -81,7 +81,7 @@ namespace GalteRia.Interaction {
             // StopEditorInteraction later resets it.
             if(editableInteractive.Transform.TryGetComponent<IFollowMe>(out var followMe))
             {
-                ediatableObjectFollowMe = followMe;
+                editableObjectFollowMe = followMe;
             }
             else
             {
@@ -107,7 +107,7 @@ namespace GalteRia.Interaction {
             SetEditorActive(false);
             // Sends the edited object back to its initial pose; this needs a prior
             // StartEditorInteraction that found an IFollowMe.
-            ediatableObjectFollowMe.ResetToInitial();
+            editableObjectFollowMe.ResetToInitial();
         }
         /// <summary>
         /// Raised by any handle; only reacts when the sender is one of this controller's handles.

@@ -16,7 +16,7 @@ namespace GalteRia.Interaction
         private readonly float boxColliderScaleUpOnInteractingFactor;
 
         private readonly BoxCollider collider;
-        private readonly Vector3 intialHandlePosition;
+        private readonly Vector3 initialHandlePosition;
         private readonly Quaternion initialHandleRotation;
 
         private Vector3 initialColliderScale;
@@ -28,7 +28,7 @@ namespace GalteRia.Interaction
 
             // Local pose is captured once here, so ResetHandle always returns to the pose the
             // handle had at construction.
-            this.intialHandlePosition = Handle.Transform.localPosition;
+            this.initialHandlePosition = Handle.Transform.localPosition;
             this.initialHandleRotation = Handle.Transform.localRotation;
 
             // Marks the handle so InteractionController lets it be used while in Editor state.
@@ -65,7 +65,7 @@ namespace GalteRia.Interaction
         }
 
         public IInteractive Handle { get; }
-        public Vector3 IntialHandlePosition => intialHandlePosition;
+        public Vector3 InitialHandlePosition => initialHandlePosition;
         public Quaternion InitialHandleRotation => initialHandleRotation;
         public IFollowMe FollowMe { get; }
 
@@ -96,7 +96,7 @@ namespace GalteRia.Interaction
 
         public void ResetHandle()
         {
-            Handle.Transform.localPosition = IntialHandlePosition;
+            Handle.Transform.localPosition = InitialHandlePosition;
             Handle.Transform.localRotation = InitialHandleRotation;
 
             FollowMe.ResetToInitial();

@@ -32,7 +32,7 @@ namespace GalteRia.Interaction
         /// <summary>
         /// Counts consecutive frames with no hit; the selection is dropped once it exceeds 2.
         /// </summary>
-        private int hitCurrentActiveDeactivateThreshhold;
+        private int framesWithoutHit;
 
         private InteractionControllerState controllerState;
         private Vector3 startCamPosition;
@@ -355,7 +355,7 @@ namespace GalteRia.Interaction
             if (interactionDevice.TryGetInteractive(out IInteractive newInteractive, out Vector3 devicePosition))
             {
                 debug.Log("1111 UpdateInteractive");
-                hitCurrentActiveDeactivateThreshhold = 0;
+                framesWithoutHit = 0;
 
                 // go to new interactiveObject
                 if (currentInteractive != null &&
@@ -395,11 +395,11 @@ namespace GalteRia.Interaction
 
             // Three consecutive misses are needed before deselecting, so brief ray dropouts do not
             // flicker the selection.
-            hitCurrentActiveDeactivateThreshhold++;
-            if (hitCurrentActiveDeactivateThreshhold > 2 &&
+            framesWithoutHit++;
+            if (framesWithoutHit > 2 &&
                 currentInteractive != null)
             {
-                hitCurrentActiveDeactivateThreshhold = 0;
+                framesWithoutHit = 0;
                 debug.Log("deactivate currentInteractive " + currentInteractive.Name);
 
                 currentInteractive.IsSelected = false;

@@ -32,7 +32,7 @@ namespace GalteRia.Interaction
         private float absRotationAngleRightRange;
 
         private Vector3 startTransformUp;
-        private Material interactiveOrignMaterial;
+        private Material interactiveOriginMaterial;
         private bool isAtLimit;
 
         /// <summary>

@@ -66,7 +66,7 @@ namespace GalteRia.MarineParts
         /// <summary>
         /// The throttle that was actually applied on each engine cycle
         /// </summary>
-        float currentThottle;
+        float currentThrottle;
 
         GearState gearState;
 
@@ -105,7 +105,7 @@ namespace GalteRia.MarineParts
             if (engineStarted)
             {
                 EngineSpeed = CalculateEngineSpeed(Throttle, out float actualThrottle);
-                currentThottle = actualThrottle;
+                currentThrottle = actualThrottle;
             }
             else
             {
@@ -115,18 +115,18 @@ namespace GalteRia.MarineParts
                     // From 900 RPM: -0.14 * 2600 + 900 = 536. A result below 0 is held at 0, and
                     // the next step falls into the branch that sets 0.
                     EngineSpeed = Mathf.Max(0, CalculateEngineSpeed(-0.7f, out float actualThrottle));
-                    currentThottle = actualThrottle;
+                    currentThrottle = actualThrottle;
                 }
                 else
                 {
                     EngineSpeed = 0;
-                    currentThottle = 0;
+                    currentThrottle = 0;
                 }
             }
 
             // Compares the commanded throttle with the applied one. Example: Throttle 0.5 and
             // applied 0.25 give 1.5 / 1.25 - 1 = 0.2.
-            ThrottleChangedGradient = (1 + Throttle) / (1 + currentThottle) - 1;
+            ThrottleChangedGradient = (1 + Throttle) / (1 + currentThrottle) - 1;
 
             // Example: 6000 * 900 / 2 = 2,700,000 at idle.
             ExhaustFlow = EngineDisplacement * EngineSpeed / 2;
@@ -152,7 +152,7 @@ namespace GalteRia.MarineParts
             }
             GearSpeed = shiftFactor * EngineSpeed;
 
-            debug.Log($"Throttle {Throttle}    currentThottle {currentThottle}   idleThrottle {idleThrottle}  ThrottleChangedGradient: {ThrottleChangedGradient}" +
+            debug.Log($"Throttle {Throttle}    currentThrottle {currentThrottle}   idleThrottle {idleThrottle}  ThrottleChangedGradient: {ThrottleChangedGradient}" +
                 $"EngineSpeed {EngineSpeed}  GearSpeed {GearSpeed}");
         }
 
