@@ -3,15 +3,6 @@ using UnityEngine;
 
 namespace GalteRia.Interaction
 {
-	public enum InteractiveType
-	{
-		None,
-		Rotatable,
-		Moveable,
-		Clickable,
-		Editable
-	}
-
 	/// <summary>
 	/// Each event passes the interactive itself, so one handler can serve many parts.
 	/// </summary>

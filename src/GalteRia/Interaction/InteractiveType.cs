@@ -1,5 +1,14 @@
 namespace GalteRia.Interaction
 {
+	public enum InteractiveType
+	{
+		None,
+		Rotatable,
+		Moveable,
+		Clickable,
+		Editable
+	}
+
 	public enum MoveType
 	{
 		Incremental,
