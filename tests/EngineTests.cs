@@ -10,7 +10,7 @@ namespace GalteRia.Tests
     public class EngineTests : HostTest
     {
         [Fact]
-        public void J1_DieselEngine_ClimbsToIdleAndMax_GearsScale_StopFallsToZero()
+        public void DieselEngine_ClimbsToIdleAndMax_GearsScale_StopFallsToZero()
         {
             IDieselEngine engine = null;
             Host.Load(() => engine = new GameObject("Engine").AddComponent<DieselEngineController>());
@@ -52,7 +52,7 @@ namespace GalteRia.Tests
             new RotateableTriggerMarker { Name = low2High, Value = value, Low2HighEventName = low2High, High2LowEventName = high2Low };
 
         [Fact]
-        public void J2_EngineControls_KeyStartsAndStops_LeverShiftsAndSetsThrottle_UnknownNamesChangeNothing()
+        public void EngineControls_KeyStartsAndStops_LeverShiftsAndSetsThrottle_UnknownNamesChangeNothing()
         {
             DieselEngineController engine = null;
             RotateableInteractive2 key = null, lever = null;
@@ -101,7 +101,7 @@ namespace GalteRia.Tests
         }
 
         [Fact]
-        public void J2_EventAggregatorClient_TurnsMarkerEventNamedLikeEngineMethodIntoThatCall()
+        public void EventAggregatorClient_TurnsMarkerEventNamedLikeEngineMethodIntoThatCall()
         {
             DieselEngineController engine = null;
             RotateableInteractive2 knob = null;
@@ -155,7 +155,7 @@ namespace GalteRia.Tests
         }
 
         [Fact]
-        public void J3_Propeller_PushesBoatForward_ReverseBackwardWithWheelEffect_SpinsMesh()
+        public void Propeller_PushesBoatForward_ReverseBackwardWithWheelEffect_SpinsMesh()
         {
             var (boat, engine, propeller) = Boat();
             engine.GearForward();
@@ -175,7 +175,7 @@ namespace GalteRia.Tests
         }
 
         [Fact]
-        public void J4_Rudder_WheelSetsAngle_YawsMesh_TurnsMovingBoat()
+        public void Rudder_WheelSetsAngle_YawsMesh_TurnsMovingBoat()
         {
             var (boat, engine, propeller) = Boat();
             RotateableInteractive2 wheel = null;
@@ -205,7 +205,7 @@ namespace GalteRia.Tests
         }
 
         [Fact]
-        public void J4_RudderBehaviours_GiveTheirCurves()
+        public void RudderBehaviours_GiveTheirCurves()
         {
             float Force(IRudderBehaviour behaviour, float angle) => behaviour.Calculate(angle, Vector3.forward, 1000f, Vector3.zero);
             var sinus = new ExtendedSinusRudderBehavior(Vector3.zero, 1, 1, 1);
@@ -223,7 +223,7 @@ namespace GalteRia.Tests
         }
 
         [Fact]
-        public void J5_SliderBoat_TextsDeadZoneRudderCompassAndSpin()
+        public void SliderBoat_TextsDeadZoneRudderCompassAndSpin()
         {
             EngineAndRudder boat = null;
             Slider power = null, rudderSlider = null;
@@ -286,7 +286,7 @@ namespace GalteRia.Tests
         }
 
         [Fact]
-        public void J6_Instruments_NeedleTurnsWithEngineSpeed_CompassHoldsNorthAndGivesCourse()
+        public void Instruments_NeedleTurnsWithEngineSpeed_CompassHoldsNorthAndGivesCourse()
         {
             DieselEngineController engine = null;
             Transform needle = null, rose = null;
@@ -314,7 +314,7 @@ namespace GalteRia.Tests
         }
 
         [Fact]
-        public void J7_Exhaust_SpeedAndRateFollowFlow_ThrottleChangeDarkensClampedAtBlack()
+        public void Exhaust_SpeedAndRateFollowFlow_ThrottleChangeDarkensClampedAtBlack()
         {
             DieselEngineController engine = null;
             ParticleSystem smoke = null;

@@ -2,7 +2,6 @@ using System;
 using GalteRia.Interaction;
 using UnityEngine;
 using Xunit;
-using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 

@@ -15,7 +15,7 @@ namespace GalteRia.Tests
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
-        public void J14_MousePointing_SelectsUnderPointer_DragsAndRaisesEvents_DropsAfterThreeEmptyFrames(bool mouseDevice)
+        public void MousePointing_SelectsUnderPointer_DragsAndRaisesEvents_DropsAfterThreeEmptyFrames(bool mouseDevice)
         {
             Camera camera = null;
             InteractionController controller = null;
@@ -67,7 +67,7 @@ namespace GalteRia.Tests
         }
 
         [Fact]
-        public void J15_Lever_DraggedAroundPivot_TurnsWithinLimits_ValuesFollow_MarkersFireBothWays()
+        public void Lever_DraggedAroundPivot_TurnsWithinLimits_ValuesFollow_MarkersFireBothWays()
         {
             Camera camera = null;
             RotateableInteractive2 lever = null;
@@ -111,7 +111,7 @@ namespace GalteRia.Tests
         }
 
         [Fact]
-        public void J15_Lever_RestingAtNegativeAngle_ReadsNegative()
+        public void Lever_RestingAtNegativeAngle_ReadsNegative()
         {
             RotateableInteractive2 lever = null;
             Host.Load(() =>
@@ -126,7 +126,7 @@ namespace GalteRia.Tests
         }
 
         [Fact]
-        public void J15_Knob_ClockwisePositive_PinnedAtLimits()
+        public void Knob_ClockwisePositive_PinnedAtLimits()
         {
             RotateableInteractive knob = null, other = null;
             Host.Load(() =>
@@ -148,7 +148,7 @@ namespace GalteRia.Tests
         }
 
         [Fact]
-        public void J16_Moveable_FollowsPointer_FrozenAxesStay()
+        public void Moveable_FollowsPointer_FrozenAxesStay()
         {
             MoveableInteractive crate = null;
             Host.Load(() => crate = Add<MoveableInteractive>(new GameObject("Crate"), ("FreezeAxisY", true)));
@@ -166,7 +166,7 @@ namespace GalteRia.Tests
                 ("PositionsEvents", positions.Select(p => new VectorTriggerMarker { EventName = p.name, Vector = p.vector }).ToList()));
 
         [Fact]
-        public void J17_Switches_ToggleTriggerAndHold_MoveEasedThenRaise_ChainHandsOn()
+        public void Switches_ToggleTriggerAndHold_MoveEasedThenRaise_ChainHandsOn()
         {
             ClickableInteractive toggle = null, tilt = null, trigger = null, hold = null, second = null, single = null;
             Host.Load(() =>
@@ -238,7 +238,7 @@ namespace GalteRia.Tests
         }
 
         [Fact]
-        public void J18_Editing_HandleCopyOpensOnObject_MoveHandleDragsObject_StopDestroysCopyAndRestoresColliders()
+        public void Editing_HandleCopyOpensOnObject_MoveHandleDragsObject_StopDestroysCopyAndRestoresColliders()
         {
             Camera camera = null;
             InteractionController controller = null;
@@ -335,7 +335,7 @@ namespace GalteRia.Tests
         }
 
         [Fact]
-        public void J19_XRHand_ChosenOverMouse_FollowsTracking_TouchSelects_TriggerPressesHoldsAfterDelayAndReleases()
+        public void XRHand_ChosenOverMouse_FollowsTracking_TouchSelects_TriggerPressesHoldsAfterDelayAndReleases()
         {
             GameObject player = null;
             InteractionController controller = null;
@@ -384,7 +384,7 @@ namespace GalteRia.Tests
         }
 
         [Fact]
-        public void J20_HandAnimation_ClosesOnInteractionStartOpensOnStop()
+        public void HandAnimation_ClosesOnInteractionStartOpensOnStop()
         {
             Animator animator = null;
             Host.Load(() =>

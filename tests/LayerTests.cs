@@ -5,7 +5,7 @@ namespace GalteRia.Tests
     public class LayerTests
     {
         [Fact]
-        public void J13_Layer_TakesOneToThirtyOneOnly_MaskIsShiftedIndex()
+        public void Layer_TakesOneToThirtyOneOnly_MaskIsShiftedIndex()
         {
             var layer = new SingleUnityLayer();
             layer.Set(5);

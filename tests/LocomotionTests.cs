@@ -39,7 +39,7 @@ namespace GalteRia.Tests
         }
 
         [Fact]
-        public void J21_ArcTeleport_HoldShowsArc_ReleaseMovesPlayerWhereItLands_RightButtonCancels()
+        public void ArcTeleport_HoldShowsArc_ReleaseMovesPlayerWhereItLands_RightButtonCancels()
         {
             LocomotionArcBehavior arc = null;
             Scene<LocomotionArcBehavior>(a => { arc = a; a.ArcGeneratorPrefab = ArcPrefab(); });
@@ -85,7 +85,7 @@ namespace GalteRia.Tests
         }
 
         [Fact]
-        public void J21_ArcTeleport_WithoutHandlePosition_ShowsNothingAndMovesNothing()
+        public void ArcTeleport_WithoutHandlePosition_ShowsNothingAndMovesNothing()
         {
             LocomotionArcBehavior arc = null;
             Host.Load(() =>
@@ -106,7 +106,7 @@ namespace GalteRia.Tests
         }
 
         [Fact]
-        public void J22_ParticleTeleport_MarkerFollowsLandings_ReleaseMovesOnlyWithin200ms()
+        public void ParticleTeleport_MarkerFollowsLandings_ReleaseMovesOnlyWithin200ms()
         {
             RayGenerator ray = null;
             Scene<RayGenerator>(r => ray = r);
@@ -145,7 +145,7 @@ namespace GalteRia.Tests
         }
 
         [Fact]
-        public void J23_RightDragTurnsAndPitches_MiddleDragWalksKeptOnGround()
+        public void RightDragTurnsAndPitches_MiddleDragWalksKeptOnGround()
         {
             Scene<LocomotionArcBehavior>(a => a.ArcGeneratorPrefab = ArcPrefab());
             GameObject step = null;
@@ -185,7 +185,7 @@ namespace GalteRia.Tests
         }
 
         [Fact]
-        public void J24_FollowMe2_KeepsOffsetThroughConstraint_TakesIncrementsAbsoluteAndTeleport()
+        public void FollowMe2_KeepsOffsetThroughConstraint_TakesIncrementsAbsoluteAndTeleport()
         {
             Transform boat = null;
             FollowMe2 follower = null;
@@ -234,7 +234,7 @@ namespace GalteRia.Tests
         }
 
         [Fact]
-        public void J24_FollowYouAndFollowObject_KeepTheirOffsets()
+        public void FollowYouAndFollowObject_KeepTheirOffsets()
         {
             Transform boat = null, dinghy = null, flag = null;
             Host.Load(() =>
@@ -256,7 +256,7 @@ namespace GalteRia.Tests
         }
 
         [Fact]
-        public void J24_RidingTheBoat_TransporterCarriesUntilLeft_BoatTriggerAttachesAndDetaches()
+        public void RidingTheBoat_TransporterCarriesUntilLeft_BoatTriggerAttachesAndDetaches()
         {
             Transform boat = null;
             Rigidbody hull = null;

@@ -49,7 +49,7 @@ namespace GalteRia.Tests
         }
 
         [Fact]
-        public void J8_BuoyLight_CharacterSwitchesLampsInTime_FadesColour_GrowsWithDistance()
+        public void BuoyLight_CharacterSwitchesLampsInTime_FadesColour_GrowsWithDistance()
         {
             Buoy(FireLightType.VQ, 1.5f, 2, (FireLightGruppeType.X_Y, new Vector3(0, 0, 500)));
             var lamp = lamps[0];
@@ -71,7 +71,7 @@ namespace GalteRia.Tests
         }
 
         [Fact]
-        public void J8_XAndYGroups_EachLampFollowsOnlyItsGroup_InItsColour()
+        public void XAndYGroups_EachLampFollowsOnlyItsGroup_InItsColour()
         {
             Buoy(FireLightType.VQ, 2f, 1, (FireLightGruppeType.X, Vector3.zero), (FireLightGruppeType.Y, Vector3.one));
             Host.Set(buoy, "Hat_Y_Gruppe", true);
@@ -105,7 +105,7 @@ namespace GalteRia.Tests
         [InlineData(FireLightType.IQ, 2f, 1, 500)]
         [InlineData(FireLightType.Fl, 0f, 1, 1000)]
         [InlineData(FireLightType.Oc, 3.3f, 1, 1500)]
-        public void J8_EachCharacter_HasItsOnTime(FireLightType type, float period, int groups, int onMilliseconds)
+        public void EachCharacter_HasItsOnTime(FireLightType type, float period, int groups, int onMilliseconds)
         {
             Buoy(type, period, groups, (FireLightGruppeType.X_Y, Vector3.zero));
             var phases = OnPhases(lamps[0], onMilliseconds + 1300);
@@ -113,7 +113,7 @@ namespace GalteRia.Tests
         }
 
         [Fact]
-        public void J8_IsophaseXGroup_HandsOnToY()
+        public void IsophaseXGroup_HandsOnToY()
         {
             Buoy(FireLightType.Iso, 1f, 1, (FireLightGruppeType.Y, Vector3.zero));
             Host.Set(buoy, "Hat_Y_Gruppe", true);
@@ -123,7 +123,7 @@ namespace GalteRia.Tests
         }
 
         [Fact]
-        public void J8_FixedLight_StaysOn()
+        public void FixedLight_StaysOn()
         {
             Buoy(FireLightType.F, 0f, 1, (FireLightGruppeType.X_Y, Vector3.zero));
             Assert.Empty(OnPhases(lamps[0], 1300));
@@ -144,7 +144,7 @@ namespace GalteRia.Tests
         }
 
         [Fact]
-        public void J9_Sun_SetsIntensityFromHeight_AndSwitchesLightsAndBuoysAtNight()
+        public void Sun_SetsIntensityFromHeight_AndSwitchesLightsAndBuoysAtNight()
         {
             Buoy(FireLightType.F, 0f, 1, (FireLightGruppeType.X_Y, Vector3.zero));
             Light harbourLight = null;
@@ -186,7 +186,7 @@ namespace GalteRia.Tests
         }
 
         [Fact]
-        public void J9_Sun_IntensityLinearInBand_WalksOrFollowsProvider()
+        public void Sun_IntensityLinearInBand_WalksOrFollowsProvider()
         {
             var sun = Sun(new Vector3(0, 10f * Mathf.Sin(10 * Mathf.Deg2Rad), -10f * Mathf.Cos(10 * Mathf.Deg2Rad)));
             Host.Frame();
@@ -208,7 +208,7 @@ namespace GalteRia.Tests
         }
 
         [Fact]
-        public void J10_Waves_KnobNormalizedValueBecomesGerstnerWeight()
+        public void Waves_KnobNormalizedValueBecomesGerstnerWeight()
         {
             RotateableInteractive2 knob = null;
             ShapeGerstnerBatched waves = null;
@@ -226,7 +226,7 @@ namespace GalteRia.Tests
         }
 
         [Fact]
-        public void J11_CameraSwitch_KeyCyclesCameras_OneEnabled_OceanFollows()
+        public void CameraSwitch_KeyCyclesCameras_OneEnabled_OceanFollows()
         {
             Camera main = null;
             List<Camera> cameras = null;
@@ -251,7 +251,7 @@ namespace GalteRia.Tests
         }
 
         [Fact]
-        public void J12_Help_ShownAtStart_F1HidesAndShows()
+        public void Help_ShownAtStart_F1HidesAndShows()
         {
             GameObject help = null;
             Host.Load(() =>
