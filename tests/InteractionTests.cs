@@ -48,7 +48,7 @@ namespace GalteRia.Tests
             Host.Frame();
             Host.Release(0);
             Host.Frame();
-            Assert.Equal(Pixel(camera, crate.transform.position + new Vector3(0, 0, -0.5f)).x, 700f, 0);
+            Assert.Equal(700f, Pixel(camera, crate.transform.position + new Vector3(0, 0, -0.5f)).x, 0);
             Assert.Equal(new[] { "Crate True", "started Crate", "stopped Crate" }, events);
 
             MouseTo((10, 10));
